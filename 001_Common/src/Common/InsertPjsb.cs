@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using Common.Model;
+using MelreMex;
+using MelreMex.Sqlite;
+
+namespace Common
+{
+    /// <summary>
+    /// 票据识别入库
+    /// </summary>
+    public class InsertPjsb
+    {
+        /// <summary>
+        /// Never set to true in this class; it stays false whatever the insert returns.
+        /// </summary>
+        public bool insertResult;
+
+        public InsertPjsb(List<PjsbInfo> pjsbInfos)
+        {
+            insertResult = false;
+            // An empty list skips the database; a null list throws here.
+            if (pjsbInfos.Count > 0)
+            {
+                CreateByList(pjsbInfos);
+            }
+        }
+
+        private void CreateByList(List<PjsbInfo> pjsbInfos)
+        {
+            if (pjsbInfos.Count > 0)
+            {
+                var count = DALSQLiteFactory.Instance.CreatePJSBStorage().CreateByList(pjsbInfos);
+                // Only a positive inserted count gets logged.
+                if (count > 0)
+                {
+                    Util.WriteLog("入库:" + count);
+                }
+            }
+        }
+    }
+}

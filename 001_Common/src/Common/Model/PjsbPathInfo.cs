@@ -1,0 +1,7 @@
+namespace Common.Model
+{
+    public class PjsbPathInfo
+    {
+        public string path { get; set; }
+    }
+}

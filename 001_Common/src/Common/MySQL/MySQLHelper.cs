@@ -1,0 +1,59 @@
+using MySql.Data.MySqlClient;
+using System.Collections.Generic;
+using System.Data;
+
+namespace Common.MySQL
+{
+    public class MySQLHelper
+    {
+        private static string connectionStrings;
+        private static void SetConnectionString()
+        {
+            connectionStrings = "server=192.168.20.250;user=root;password=YOUR_PASSWORD;Database=mbusbdb;Port=3306;charset=utf8;SslMode=None";
+        }
+        public static DataTable ExecuteQuery(string sql, MySqlParameter[] paras)
+        {
+            // Assigned on every call, so the connection string is always set before the connection
+            // is built.
+            SetConnectionString();
+            DataTable data = new DataTable();
+            using (MySqlConnection cnn = new MySqlConnection(connectionStrings))
+            {
+                if (cnn.State != ConnectionState.Open)
+                {
+                    cnn.Open();
+                }
+
+                if (cnn != null)
+                {
+                    MySqlTransaction tran = cnn.BeginTransaction();
+                    try
+                    {
+                        using (MySqlCommand cmd = new MySqlCommand(sql, cnn))
+                        {
+                            cmd.Parameters.AddRange(paras);
+                            using (MySqlDataReader reader = cmd.ExecuteReader())
+                            {
+                                data.Load(reader);
+                                // Commit only after the whole result has been loaded into the
+                                // table.
+                                tran.Commit();
+                            }
+                        }                      
+                    }
+                    catch (MySqlException)
+                    {
+                        // A MySqlException is not rethrown: the table is disposed, the transaction
+                        // rolled back, and the table still returned.
+                        data.Dispose();
+                        tran.Rollback();
+                    }
+                }
+            }
+
+            return data;
+        }
+    }
+
+
+}

@@ -1,0 +1,12 @@
+namespace Common
+{
+    /// <summary>
+    /// 开票软件监视
+    /// </summary>
+    class USBWatcher
+    {
+        public USBWatcher()
+        {
+        }
+    }
+}
