@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Text;
 
 namespace DalmeVel.Communication
 {
@@ -33,5 +35,28 @@ namespace DalmeVel.Communication
         /// <param name="error"></param>
         /// <param name="tagId"></param>
         void HandleFailureResponse(Exception error, string tagId);
+    }
+
+    /// <summary>
+    /// 访问服务端的WebClient：SAP模式以表单方式提交，收发都用UTF-8。
+    /// </summary>
+    public class HttpClient : WebClient
+    {
+        /// <summary>
+        /// 请求方式。
+        /// </summary>
+        public enum HttpClientMode
+        {
+            SAP
+        }
+
+        public HttpClient(HttpClientMode mode)
+        {
+            this.Encoding = Encoding.UTF8;
+            if (mode == HttpClientMode.SAP)
+            {
+                this.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+            }
+        }
     }
 }

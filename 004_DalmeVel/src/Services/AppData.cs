@@ -1,6 +1,6 @@
 using DalmeVel.Services.Models;
 using System.Collections.Generic;
-using System.Windows;
+using System.Configuration;
 
 namespace DalmeVel.Services
 {
@@ -154,15 +154,15 @@ namespace DalmeVel.Services
         /// <summary>
         /// 升级服务器端版本地址，升级发布的时候修改
         /// </summary>
-        private static string serverVersionUrl = "https://update.example/download/FtspWindowsClient_Init_Installer.xml";
+        private static string serverVersionUrl = ConfigurationManager.AppSettings["serverVersionUrl"] ?? "https://update.example/download/FtspWindowsClient_Init_Installer.xml";
         /// <summary>
         /// 升级服务器文件地址，升级发布的时候修改
         /// </summary>
-        private static string serverDownLoadUrl = "https://update.example/download/FtspWindowsClient_Init_Installer.zip";
+        private static string serverDownLoadUrl = ConfigurationManager.AppSettings["serverDownLoadUrl"] ?? "https://update.example/download/FtspWindowsClient_Init_Installer.zip";
         /// <summary>
         /// 服务端地址。
         /// </summary>
-        private static string baseUrl = "https://api-dev.example/api/";
+        private static string baseUrl = ConfigurationManager.AppSettings["baseUrl"] ?? "https://api-dev.example/api/";
 
         /// <summary>
         /// RSA公钥。
@@ -189,8 +189,9 @@ namespace DalmeVel.Services
         private static bool isSbchecking = false;     
 
         /// <summary>
-        /// This field is static and shared, and any code can replace it.
+        /// This field is static and shared, and any code can replace it. It holds the client's
+        /// main window; it is typed object so that the class loads where WPF is absent.
         /// </summary>
-        public static Window CenterWindow;
+        public static object CenterWindow;
     }
 }

@@ -483,7 +483,7 @@ namespace DalmeVel.Services
             tsi.nsrsbh = sh;
             // shLx defaults to "1" when the caller gives no tax-number type.
             tsi.shLx = shlx;
-            tsi.ftspKhDsfXtzhList = ftspKhDsfXtzhList;
+            tsi.obnelixKhDsfXtzhList = ftspKhDsfXtzhList;
             NameValueCollection paramValues = new NameValueCollection();
             paramValues.Add("ftspInfraCustomerVO", JsonSerializer.Serialize(tsi));
             Uri httpUri = new Uri(AppData.BaseUrl + API_ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG);

@@ -6,7 +6,7 @@ using DalmeVel.Communication;
 using DalmeVel.Models;
 using DalmeVel.Services.Models;
 using DalmeVel.Utilities;
-using DalmeVel.Repositories;
+using Repositories;
 using System.Collections.Specialized;
 using System.Security.Cryptography;
 using System.IO;

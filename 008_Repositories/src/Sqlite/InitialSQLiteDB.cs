@@ -16,6 +16,7 @@ namespace Repositories.Sqlite
         private const string CUSTOMERS_CREATE_SCRIPT = @"CREATE TABLE IF NOT EXISTS 'customers' ([id] TEXT PRIMARY KEY NOT NULL,[name] TEXT,[gsswdjNo] TEXT,[ExistInLocal] BOOL,[IsApplyByNetwork] TEXT,[BeginDataState] TEXT,[InInvoiceState] TEXT,[OutInvoiceState] TEXT,[DeclarationState] TEXT,[TaxDate] TEXT,[Code] TEXT,[CustomerState] TEXT);";
         private const string BBSBSTATE_CREATE_SCRIPT = @"CREATE TABLE IF NOT EXISTS 'bbSbState' ('taxpayerID' TEXT, 'bbCode' TEXT, 'taxPeriod' TEXT, 'sbState' TEXT);";
         private const string LOGRECORD_CREATE_SCRIPT = @"CREATE TABLE IF NOT EXISTS 'logrecord' ('seq' TEXT,'logType' TEXT,'logTime' TEXT,'content' TEXT);";
+        private const string SYSTEMINFO_CREATE_SCRIPT = @"CREATE TABLE IF NOT EXISTS 'systeminfo' ('IsUploadSystemInfo' BOOL);";
 
         public static void InitialTables()
         {
@@ -29,6 +30,7 @@ namespace Repositories.Sqlite
                 createScripts.Append(CUSTOMERS_CREATE_SCRIPT);
                 createScripts.Append(BBSBSTATE_CREATE_SCRIPT);
                 createScripts.Append(LOGRECORD_CREATE_SCRIPT);
+                createScripts.Append(SYSTEMINFO_CREATE_SCRIPT);
                 if (null != RepositoriesManager.Manager)
                 {
                     // The plugin's script is added after the built-in tables and runs in the same

@@ -36,8 +36,14 @@ namespace Repositories.Sqlite
                     Value=systemInfo.IsUploadSystemInfo
                 }
             };
-            // This fails quietly with -1 if the systeminfo table is missing, since no script shown
-            // here creates it.
+            return SQLiteHelper.ExecuteNonQuery(sql, paras) > 0;
+        }
+
+        public bool Update()
+        {
+            // 标记系统信息已上传。
+            string sql = "update systeminfo set IsUploadSystemInfo=@IsUploadSystemInfo";
+            SQLiteParameter[] paras = { new SQLiteParameter("@IsUploadSystemInfo", true) };
             return SQLiteHelper.ExecuteNonQuery(sql, paras) > 0;
         }
 

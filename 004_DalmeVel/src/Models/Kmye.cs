@@ -1,0 +1,9 @@
+namespace DalmeVel.Models
+{
+    /// <summary>
+    /// 科目余额。
+    /// </summary>
+    public class Kmye
+    {
+    }
+}

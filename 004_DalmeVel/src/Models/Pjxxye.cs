@@ -1,0 +1,9 @@
+namespace DalmeVel.Models
+{
+    /// <summary>
+    /// 票据信息。
+    /// </summary>
+    public class Pjxxye
+    {
+    }
+}

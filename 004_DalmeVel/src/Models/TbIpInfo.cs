@@ -1,0 +1,9 @@
+namespace DalmeVel.Models
+{
+    /// <summary>
+    /// IP信息。
+    /// </summary>
+    public class TbIpInfo
+    {
+    }
+}
