@@ -90,7 +90,7 @@ namespace Tests
             return port;
         }
 
-        private static bool TaobaoIsHere()
+        public static bool TaobaoIsHere()
         {
             try
             {

@@ -73,7 +73,15 @@ namespace DalmeVel.Communication
                 }
                 else
                 {
-                    httpClientDelegate.ReceiveResponse(data, tagId, ids);
+                    try
+                    {
+                        httpClientDelegate.ReceiveResponse(data, tagId, ids);
+                    }
+                    catch (Exception ex)
+                    {
+                        // 回调在WebClient的线程上执行，未捕获的异常会结束进程。
+                        Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + tagId + ",ReceiveResponse," + ex.Message + ex.StackTrace);
+                    }
                 }
             };
 

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DalmeVel.Services;
+using DalmeVel.Services.Models;
+using Xunit;
+
+namespace Tests.DalmeVel
+{
+    [Collection("Server")]
+    public class VersionAndLogTests
+    {
+        private readonly ServerFixture server;
+
+        public VersionAndLogTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public void NewerVersionBelowTheApiVersionForcesTheUpgrade()
+        {
+            File.WriteAllText(Path.Combine(server.UpdateFolder, "FtspWindowsClient_Init_Installer.xml"),
+                "<ResponseVersion><version>v2.1.0</version><content>修复登录。新增同步；优化</content><apiversion>v2.0.0</apiversion><Forcibly>0</Forcibly></ResponseVersion>");
+            AppData.LocalVersion = "1.9.0";
+            var service = new VersionService();
+            ResponseVersion version = null;
+            service.GetVersionCompleted += (s, e) => version = e.Result;
+            service.GetVersionAsync();
+
+            Assert.True(ServerFixture.WaitFor(() => version).NeedUpgrade);
+            Assert.Equal("2.1.0", AppData.ServerVersion);
+            Assert.True(AppData.IsForcibly);
+            Assert.Equal("修复登录;新增同步;优化", AppData.VersionContent);
+        }
+
+        [Fact]
+        public void LogRecordIsUploadedWithTheDevice()
+        {
+            new LoginService().LoginInitSyn("kuaiji01", "Abc12345");
+            var service = new LogRecordService();
+            bool? success = null;
+            service.IsInsertLogRecordSuccess += (s, e) => success = e.Result;
+            service.InsertLogRecordRequest(LogRecordTypeCode.InnerErrorCode, "日志内容");
+
+            for (int i = 0; i < 200 && success == null; i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.True(success);
+            var log = (Dictionary<string, object>)server.Store("sdp/stxx/jcxx/insertlog").Last()["log"];
+            var entry = (Dictionary<string, object>)((object[])log["logs"])[0];
+            Assert.Equal("日志内容", entry["content"]);
+            Assert.Equal(LogRecordTypeCode.InnerErrorCode.ToString(), entry["logType"]);
+            Assert.True(((Dictionary<string, object>)log["device"]).ContainsKey("mac"));
+        }
+
+        [Fact]
+        public void TaobaoLookupAnswersThisMachinesRegion()
+        {
+            if (!ServerFixture.TaobaoIsHere())
+            {
+                return; // only where /etc/hosts points the lookup host at this machine, as .ci/run does
+            }
+            var service = new IpInfosApiService();
+            string json = null;
+            service.AsyncGetTbIpInfosByJsonCompleted += (s, e) => json = e.Result;
+            service.AsyncGetTbIpInfos();
+            Assert.Contains("重庆市", ServerFixture.WaitFor(() => json));
+        }
+    }
+}
