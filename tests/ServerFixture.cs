@@ -32,7 +32,8 @@ namespace Tests
             UpdateFolder = Path.Combine(Path.GetTempPath(), "update-" + Port);
             Directory.CreateDirectory(UpdateFolder);
             File.Copy(Path.Combine(stub, "update", "FtspWindowsClient_Init_Installer.xml"), Path.Combine(UpdateFolder, "FtspWindowsClient_Init_Installer.xml"), true);
-            string extra = TaobaoIsHere() ? " http://*:80/" : string.Empty;
+            AnswersTaobao = TaobaoIsHere();
+            string extra = AnswersTaobao ? " http://*:80/" : string.Empty;
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Server.exe") + "\" " + Port
                 + " \"" + Path.Combine(stub, "seed.json") + "\" \"" + UpdateFolder + "\"" + extra)
             { UseShellExecute = false, RedirectStandardOutput = true };
@@ -47,6 +48,9 @@ namespace Tests
         }
 
         public int Port { get; }
+
+        /// <summary>Whether the stand-in also answers the http IP lookup host (see TaobaoIsHere).</summary>
+        public static bool AnswersTaobao { get; private set; }
 
         public string BaseUrl { get; }
 
@@ -90,10 +94,14 @@ namespace Tests
             return port;
         }
 
-        public static bool TaobaoIsHere()
+        /// <summary>Whether ip.taobao.com is pointed at this machine and its port 80 can be served.</summary>
+        private static bool TaobaoIsHere()
         {
             try
             {
+                var port80 = new TcpListener(IPAddress.Any, 80);
+                port80.Start();
+                port80.Stop();
                 return Dns.GetHostAddresses("ip.taobao.com").Any(IPAddress.IsLoopback);
             }
             catch (Exception)

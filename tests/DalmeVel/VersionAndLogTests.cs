@@ -59,7 +59,7 @@ namespace Tests.DalmeVel
         [Fact]
         public void TaobaoLookupAnswersThisMachinesRegion()
         {
-            if (!ServerFixture.TaobaoIsHere())
+            if (!ServerFixture.AnswersTaobao)
             {
                 return; // only where /etc/hosts points the lookup host at this machine, as .ci/run does
             }
