@@ -320,7 +320,7 @@ namespace JalnoVik
             bool isSuccess = false;
             try
             {
-                if (!IsRun("ftspwindowsclient") && !IsRun("melremex") && !IsRun("ftspinvoiceextractionclient") && !IsRun("gallatix") && !IsRun("出口退税辅助工具") && !IsRun("发票助手1.0(PC版)"))
+                if (!IsRun("obnelixwindowsclient") && !IsRun("melremex") && !IsRun("ftspinvoiceextractionclient") && !IsRun("gallatix") && !IsRun("出口退税辅助工具") && !IsRun("发票助手1.0(pc版)"))
                 {
                     
                     return true;
@@ -330,7 +330,7 @@ namespace JalnoVik
                 Process[] myProesses = Process.GetProcesses();
                 for (int i = 0; i < myProesses.Length; i++)
                 {
-                    if (myProesses[i].ProcessName.ToLower() == "ftspwindowsclient" || myProesses[i].ProcessName.ToLower() == "melremex" || myProesses[i].ProcessName.ToLower() == "ftspinvoiceextractionclient" || myProesses[i].ProcessName.ToLower() == "gallatix" || myProesses[i].ProcessName.ToLower() == "出口退税辅助工具" || myProesses[i].ProcessName.ToLower() == "发票助手1.0(PC版)")
+                    if (myProesses[i].ProcessName.ToLower() == "obnelixwindowsclient" || myProesses[i].ProcessName.ToLower() == "melremex" || myProesses[i].ProcessName.ToLower() == "ftspinvoiceextractionclient" || myProesses[i].ProcessName.ToLower() == "gallatix" || myProesses[i].ProcessName.ToLower() == "出口退税辅助工具" || myProesses[i].ProcessName.ToLower() == "发票助手1.0(pc版)")
                     {
                         try
                         {

@@ -1,3 +1,5 @@
+using DalmeVel.Services;
+using DalmeVel.Services.Models;
 using GallaTix.Commons;
 using GallaTix.Model;
 using GallaTix.Service;
@@ -210,19 +212,19 @@ namespace GallaTix.Manager
             bool isSuccess = false;
             try
             {
-                if (IsRun("ftspwindowsclient") || IsRun("melremex") || IsRun("ftspinvoiceextractionclient") || IsRun("出口退税辅助工具") || IsRun("发票助手1.0(PC版)") || IsRun("jalnovik"))
+                if (IsRun("obnelixwindowsclient") || IsRun("melremex") || IsRun("ftspinvoiceextractionclient") || IsRun("出口退税辅助工具") || IsRun("发票助手1.0(pc版)") || IsRun("jalnovik"))
                 {
                     StopService();
 
                     Process[] processes = Process.GetProcesses();
                     for (int i = 0; i < processes.Length; i++)
                     {
-                        if (processes[i].ProcessName.ToLower() == "ftspwindowsclient"
+                        if (processes[i].ProcessName.ToLower() == "obnelixwindowsclient"
                         || processes[i].ProcessName.ToLower() == "melremex"
                         || processes[i].ProcessName.ToLower() == "ftspinvoiceextractionclient"
                         || processes[i].ProcessName.ToLower() == "jalnovik"
                          || processes[i].ProcessName.ToLower() == "出口退税辅助工具"
-                          || processes[i].ProcessName.ToLower() == "发票助手1.0(PC版)")
+                          || processes[i].ProcessName.ToLower() == "发票助手1.0(pc版)")
                         {
                             try
                             {

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using DalmeVel.Services;
+using DalmeVel.Services.Models;
+using Xunit;
+
+namespace Tests.Updaters
+{
+    /// <summary>
+    /// GallaTix's start (U2) up to its upgrade decision, as App and UpdateProgramManager run it: the local version
+    /// from the install folder's System.ini, then the version check against the version XML that the server stand-in
+    /// serves. The window, the download and the unzip (Windows paths) are followed through the code.
+    /// </summary>
+    [Collection("Server")]
+    public class GallaTixVersionTests
+    {
+        private readonly ServerFixture server;
+
+        public GallaTixVersionTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public void NewerServerVersionNeedsUpgradeFromTheDownloadUrl()
+        {
+            Assert.True(CheckVersion("1.0.0").NeedUpgrade);
+            Assert.Equal("1.0.1", GallaTix.AppData.ServerVersion);
+            Assert.Equal("http://127.0.0.1:" + server.Port + "/download/FtspWindowsClient_Init_Installer.zip", GallaTix.AppData.ServerUpgradeFileUrl);
+        }
+
+        [Fact]
+        public void EqualVersionNeedsNoUpgrade()
+        {
+            Assert.False(CheckVersion("1.0.1").NeedUpgrade);
+        }
+
+        private ResponseVersion CheckVersion(string localVersion)
+        {
+            File.WriteAllText(Path.Combine(server.UpdateFolder, "FtspWindowsClient_Init_Installer.xml"),
+                "<ResponseVersion><version>v1.0.1</version><content>修复发票上传问题。</content><apiversion>v1.0.0</apiversion><Forcibly>0</Forcibly></ResponseVersion>");
+            string ini = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ini");
+            File.WriteAllText(ini, "[LocalVersion]\r\nVersion=" + localVersion + "\r\n");
+            GallaTix.AppData.LocalVersion = GallaTix.SafeNativeMethods.INIGetStringValue(ini, "LocalVersion", "Version", "0");
+            File.Delete(ini);
+
+            ResponseVersion result = null;
+            var service = new VersionService();
+            service.GetVersionCompleted += (s, e) => result = e.Result;
+            service.GetVersionAsync();
+            return ServerFixture.WaitFor(() => result);
+        }
+    }
+}
