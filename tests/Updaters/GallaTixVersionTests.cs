@@ -41,7 +41,7 @@ namespace Tests.Updaters
                 "<ResponseVersion><version>v1.0.1</version><content>修复发票上传问题。</content><apiversion>v1.0.0</apiversion><Forcibly>0</Forcibly></ResponseVersion>");
             string ini = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ini");
             File.WriteAllText(ini, "[LocalVersion]\r\nVersion=" + localVersion + "\r\n");
-            GallaTix.AppData.LocalVersion = GallaTix.SafeNativeMethods.INIGetStringValue(ini, "LocalVersion", "Version", "0");
+            GallaTix.AppData.LocalVersion = global::DalmeVel.Utilities.SafeNativeMethods.INIGetStringValue(ini, "LocalVersion", "Version", "0");
             File.Delete(ini);
 
             ResponseVersion result = null;

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using DalmeVel.Utilities;
 using GallaTix.Service;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Web.Configuration;

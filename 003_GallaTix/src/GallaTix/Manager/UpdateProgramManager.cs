@@ -1,5 +1,6 @@
 using DalmeVel.Services;
 using DalmeVel.Services.Models;
+using DalmeVel.Utilities;
 using GallaTix.Commons;
 using GallaTix.Model;
 using GallaTix.Service;

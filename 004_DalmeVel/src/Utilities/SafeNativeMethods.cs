@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace GallaTix
+namespace DalmeVel.Utilities
 {
     /// <summary>
     /// INI文件读写（Windows kernel32 profile API）。
