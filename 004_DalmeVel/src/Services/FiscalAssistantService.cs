@@ -309,18 +309,16 @@ namespace DalmeVel.Services
             client.HttpClientDelegate = this;
             client.TagId = ASYNC_GET_KHXX_HAVEZT_TAG;
             NameValueCollection paramValues = new NameValueCollection();
-            // Defaults are added first. Adding the same key again in a NameValueCollection keeps
-            // both values rather than replacing, so a given pageSize or pageIndex is sent along
-            // with the default.
+            // Defaults are added first; a given pageSize or pageIndex replaces its default.
             paramValues.Add("pageSize", "10");
             paramValues.Add("pageIndex", "1");
             if (!String.IsNullOrEmpty(pageSize))
             {
-                paramValues.Add("pageSize", pageSize);
+                paramValues.Set("pageSize", pageSize);
             }
             if (!String.IsNullOrEmpty(pageIndex))
             {
-                paramValues.Add("pageIndex", pageIndex);
+                paramValues.Set("pageIndex", pageIndex);
             }
             if (!String.IsNullOrEmpty(nameOrCode))
             {

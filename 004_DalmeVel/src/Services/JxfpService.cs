@@ -192,7 +192,6 @@ namespace DalmeVel.Services
                                     {
                                         result.data[i].rzZt = "已认证";
                                     }
-                                    result.data[i].jeHj = "0.00";
                                     if (!string.IsNullOrEmpty(result.data[i].jeHj))
                                     {
                                         try
@@ -208,7 +207,6 @@ namespace DalmeVel.Services
                                             Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + " " + ex.Message);
                                         }
                                     }
-                                    result.data[i].seHj = "0.00";
                                     if (!string.IsNullOrEmpty(result.data[i].seHj))
                                     {
                                         try
