@@ -118,6 +118,9 @@ namespace Tests.Client
         [Fact]
         public void C5_CheckForUpdatesOffersOnlyANewerVersion()
         {
+            File.WriteAllText(Path.Combine(server.UpdateFolder, "FtspWindowsClient_Init_Installer.xml"),
+                "<ResponseVersion><version>v1.0.1</version><content>修复发票上传问题。优化登录体验</content><apiversion>v1.0.0</apiversion><Forcibly>0</Forcibly></ResponseVersion>");
+
             // MainWindow.MenuItem_Click: NeedUpgrade starts JalnoVik with these values, else UpgradeWindow(content).
             Func<string, ResponseVersion> check = local =>
             {
