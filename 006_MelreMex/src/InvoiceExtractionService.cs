@@ -16,6 +16,7 @@ using Common;
 using Common.Model;
 using MelreMex.Model;
 using System.Security.Principal;
+using AppData = MelreMex.NetworkService.AppData;
 
 namespace MelreMex
 {

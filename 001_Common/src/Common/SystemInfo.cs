@@ -55,7 +55,7 @@ namespace Common
         /// The explicit interface property has its own storage. A value set through ISystemInfo is
         /// not seen by the public RunEnvironment, and the reverse also holds.
         /// </summary>
-        RunEnvironment ISystemInfo.RunEnvironment { get; set; }
+        DalmeVel.Utilities.RunEnvironment ISystemInfo.RunEnvironment { get; set; }
 
         /// <summary>
         /// 运行环境

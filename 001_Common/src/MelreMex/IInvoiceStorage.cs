@@ -15,7 +15,15 @@ namespace MelreMex {
         /// Unknown must be chosen explicitly; it is not the default value. Adding members after it
         /// keeps the existing numbers unchanged.
         /// </summary>
-        Unknown = 3
+        Unknown = 3,
+        /// <summary>
+        /// 黑盘: the SKP disk, read through skpc.
+        /// </summary>
+        BPJ = SKP,
+        /// <summary>
+        /// 白盘: the JSP tax card.
+        /// </summary>
+        KPJ = JSP
     }
 }
 

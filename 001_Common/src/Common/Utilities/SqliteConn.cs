@@ -37,7 +37,7 @@ namespace Common.Utilities
 				{
 					SQLiteConnection.CreateFile(AppDomain.CurrentDomain.BaseDirectory + DbPath);
 				}
-				string pwd = Util.MD5Encrypt16("YOUR_DB_PASSWORD", new System.Text.UTF8Encoding());
+				string pwd = Util.MD5Encrypt16("YOUR_DATABASE_PASSPHRASE", new System.Text.UTF8Encoding());
 				SQLiteConnectionStringBuilder connStr = new SQLiteConnectionStringBuilder();
 				connStr.DataSource = AppDomain.CurrentDomain.BaseDirectory + DbPath;
 				dbConnection.ConnectionString = connStr.ToString();
