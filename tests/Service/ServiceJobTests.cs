@@ -38,7 +38,7 @@ namespace Tests.Service
             Assert.Equal(new[] { "91310000S1000001", "001", "1" }, new[] { path.sh, path.extension, path.kprjLx });
             Assert.Equal(receipts, AppData.PjsbPath);
             Assert.Equal("10000001", StoredInvoices().Single().fphm);
-            Assert.True(WaitUntil(() => Server.Store("sdp/wjxx/wjgl/upload").Any(f => (string)f["originalName"] == "s1.jpg")));
+            Assert.Contains(Server.Store("sdp/wjxx/wjgl/upload"), f => (string)f["originalName"] == "s1.jpg");
         }
 
         [Fact]
@@ -74,12 +74,12 @@ namespace Tests.Service
 
             NewService().Tick("ScanPjsbTimer_Elapsed");
 
-            Func<PjsbInfo> row = () => DALSQLiteFactory.Instance.CreatePJSBStorage().GetAllIPjsbs(new PjsbInfo { smjbh = "s3.jpg" }, 0, 0).Single();
-            Assert.True(WaitUntil(() => row().sczt == "1"));
+            PjsbInfo row = DALSQLiteFactory.Instance.CreatePJSBStorage().GetAllIPjsbs(new PjsbInfo { smjbh = "s3.jpg" }, 0, 0).Single();
+            Assert.Equal("1", row.sczt);
             Dictionary<string, object> file = Server.Store("sdp/wjxx/wjgl/upload").Last(f => (string)f["originalName"] == "s3.jpg");
             Assert.Equal(image, File.ReadAllBytes((string)file["path"]));
             Assert.Equal(new[] { "PJSB", "1" }, new[] { file["mkPath"], file["stlx"] });
-            Assert.Equal(file["fileName"], row().fileId);
+            Assert.Equal(file["fileName"], row.fileId);
             Assert.Equal(file["fileName"], Stored("sap/djxx/pjsb/savepjsb", "pjsb", "smjbh", "s3.jpg").Single()["fileId"]);
             Assert.Equal(User, AppData.UserName);
         }
@@ -148,10 +148,10 @@ namespace Tests.Service
 
             NewService().Tick("ExtractionTimer_Elapsed");
 
-            Func<List<Dictionary<string, object>>> reports = () => Stored("sap/djxx/qdtz/savekhfpcj", "khFpcj", "nsrsbh", "91310000S9000001");
-            Assert.True(WaitUntil(() => reports().Count == 2));
-            Assert.All(reports(), r => Assert.Equal(new object[] { "0", "1" }, new[] { r["spljStatus"], r["kprjLx"] }));
-            Assert.Equal(new[] { string.Empty, DateTime.Today.ToString("yyyy-MM-dd") }, reports().Select(r => ((string)r["ycfpDate"]).Split(' ')[0]).OrderBy(d => d));
+            List<Dictionary<string, object>> reports = Stored("sap/djxx/qdtz/savekhfpcj", "khFpcj", "nsrsbh", "91310000S9000001");
+            Assert.Equal(2, reports.Count);
+            Assert.All(reports, r => Assert.Equal(new object[] { "0", "1" }, new[] { r["spljStatus"], r["kprjLx"] }));
+            Assert.Equal(new[] { string.Empty, DateTime.Today.ToString("yyyy-MM-dd") }, reports.Select(r => ((string)r["ycfpDate"]).Split(' ')[0]).OrderBy(d => d));
             Assert.Equal("91310000S9000002", SafeNativeMethods.INIGetStringValue(Ini, "OnlineNsrsbhs", "nsrsbhs", null));
         }
 
@@ -164,13 +164,13 @@ namespace Tests.Service
             Assert.Null(AppData.Token);
 
             service.Tick("LoginCheckTimer_Elapsed");
-            Assert.True(WaitUntil(() => AppData.Token != null));
+            Assert.NotNull(AppData.Token);
             Assert.Equal(User, AppData.UserName);
 
             string token = AppData.Token;
             AppData.UserName = "other";
             service.Tick("LoginCheckTimer_Elapsed");
-            Assert.True(WaitUntil(() => AppData.Token != token));
+            Assert.NotEqual(token, AppData.Token);
             Assert.Equal(User, AppData.UserName);
         }
 
@@ -191,7 +191,7 @@ namespace Tests.Service
 
             service.Stop();
 
-            Assert.True(WaitUntil(() => Stored("sap/djxx/qdtz/savekhfpcj", "khFpcj", "nsrsbh", "91500000S1300001").Any(r => (string)r["spljStatus"] == "0")));
+            Assert.Equal("0", Stored("sap/djxx/qdtz/savekhfpcj", "khFpcj", "nsrsbh", "91500000S1300001").Single()["spljStatus"]);
             Assert.Equal(string.Empty, SafeNativeMethods.INIGetStringValue(Ini, "OnlineNsrsbhs", "nsrsbhs", null));
         }
 
@@ -204,7 +204,7 @@ namespace Tests.Service
 
             NewService().Tick("ExtractionTimer_Elapsed");
 
-            Assert.True(WaitUntil(() => StoredInvoices().Single().status == "0"));
+            Assert.Equal("0", StoredInvoices().Single().status);
             Dictionary<string, object> sent = Stored("sap/fpxx/xxfp/importFpXxFromKhd", "fpxxVOList", "fpHm", "14000001").Single();
             Assert.Equal(new object[] { "91310000S1400001", "010001", DateTime.Today.ToString("yyyyMM") }, new[] { sent["xfSbh"], sent["fplxCode"], sent["ssQj"] });
             Assert.Equal("办公用品", ((Dictionary<string, object>)((object[])sent["mxList"]).Single())["name"]);

@@ -79,18 +79,18 @@ namespace Tests.Service
 
             AppData.Token = "expired";
             new UploadService().UploadInvoice();
-            Assert.True(WaitUntil(() => status() == "-1"));
+            Assert.Equal("-1", status());
 
             string baseUrl = AppData.BaseUrl;
             AppData.BaseUrl = "http://127.0.0.1:1/api/";
             new UploadService().UploadInvoice();
             AppData.BaseUrl = baseUrl;
-            Assert.True(WaitUntil(() => status() == "-1"));
+            Assert.Equal("-1", status());
             Assert.Empty(Stored("sap/fpxx/xxfp/importFpXxFromKhd", "fpxxVOList", "fpHm", "80000001"));
 
             LogIn();
             new UploadService().UploadInvoice();
-            Assert.True(WaitUntil(() => status() == "0"));
+            Assert.Equal("0", status());
             Assert.Single(Stored("sap/fpxx/xxfp/importFpXxFromKhd", "fpxxVOList", "fpHm", "80000001"));
         }
 
@@ -107,7 +107,7 @@ namespace Tests.Service
             LogIn();
 
             new UploadService().UploadInvoice();
-            Assert.True(WaitUntil(() => StoredInvoices().Single().status == "0"));
+            Assert.Equal("0", StoredInvoices().Single().status);
             Assert.Single(Stored("sap/fpxx/xxfp/importFpXxFromKhd", "fpxxVOList", "fpHm", "80180715"));
             Assert.Equal(-2, Util.GetLocks());
             Assert.Empty(invoices.GetUntreatedInvoices());
@@ -137,7 +137,7 @@ namespace Tests.Service
             AppData.Token = "expired";
             Assert.False(new UploadService().UploadPjsbFile(taken[0]));
             Assert.Equal("3", storage.GetAllIPjsbs(new PjsbInfo { smjbh = "r.jpg" }, 0, 0).Single().sczt);
-            Assert.True(WaitUntil(() => AppData.Token != "expired"));
+            Assert.NotEqual("expired", AppData.Token);
         }
 
         [Fact]
@@ -151,10 +151,9 @@ namespace Tests.Service
             new UploadService().UploadLastExtractionTime(path, string.Empty, null, true);
             new UploadService().UploadLastExtractionTime(path, string.Empty);
 
-            Func<List<Dictionary<string, object>>> reports = () => Stored("sap/djxx/qdtz/savekhfpcj", "khFpcj", "nsrsbh", "91310000K0000001");
-            Assert.True(WaitUntil(() => reports().Count == 4));
-            Assert.Equal(new object[] { "0", "1", "1", "2" }, reports().Select(r => r["spljStatus"]).OrderBy(s => s));
-            Dictionary<string, object> online = reports().Single(r => (string)r["ycfpDate"] != string.Empty && (string)r["spljStatus"] == "1");
+            List<Dictionary<string, object>> reports = Stored("sap/djxx/qdtz/savekhfpcj", "khFpcj", "nsrsbh", "91310000K0000001");
+            Assert.Equal(new object[] { "1", "1", "2", "0" }, reports.Select(r => r["spljStatus"]));
+            Dictionary<string, object> online = reports.Single(r => (string)r["ycfpDate"] != string.Empty && (string)r["spljStatus"] == "1");
             Assert.Equal(new object[] { "5", "20", "100", null, "661500000001" }, new[] { online["zpNum"], online["ppNum"], online["dzfpNum"], online["jdcfpNum"], online["spBh"] });
             Assert.Equal("91310000K0000001", SafeNativeMethods.INIGetStringValue(Ini, "OnlineNsrsbhs", "nsrsbhs", null));
         }

@@ -4,7 +4,6 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Common.Utilities;
 using DalmeVel.Models;
 using MelreMex;
@@ -107,23 +106,14 @@ namespace Tests.Service
             }
         }
 
-        /// <summary>Logs in as the service does and waits for the session.</summary>
+        /// <summary>Logs in as the service does.</summary>
         protected static void LogIn()
         {
             AppData.Token = null;
             var service = new LogonService();
             service.LoginCompleted += (sender, e) => { };
             service.Logon(User, UserPassword);
-            Assert.True(WaitUntil(() => AppData.Token != null));
-        }
-
-        protected static bool WaitUntil(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-            {
-                Thread.Sleep(50);
-            }
-            return condition();
+            Assert.NotNull(AppData.Token);
         }
 
         protected static List<InvoiceInfo> StoredInvoices()

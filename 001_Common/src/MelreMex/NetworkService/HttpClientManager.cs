@@ -8,8 +8,8 @@ using Common.Model;
 namespace MelreMex.NetworkService
 {
     /// <summary>
-    /// 发起一次异步表单请求，完成后按TagId回调HttpClientDelegate：成功调ReceiveResponse，失败调HandleFailureResponse，
-    /// 每次请求只回调一次，回调在WebClient的线程上执行。
+    /// 发起一次表单请求，按TagId回调HttpClientDelegate：成功调ReceiveResponse，失败调HandleFailureResponse，每次请求只回调一次。
+    /// The callback runs before the call returns, so the steps after a call (and the service's stop) see its outcome.
     /// </summary>
     internal class HttpClientManager
     {
@@ -35,37 +35,33 @@ namespace MelreMex.NetworkService
         public void CreateHttpClientForResponse(Uri uri, HttpClientOperation operation, string postData, NameValueCollection values,
             List<string> paramId, PjsbInfo pjsbInfo, bool auth)
         {
-            string tagId = TagId;
-            IHttpClientDelegate httpClientDelegate = HttpClientDelegate;
-            WebClient client = new WebClient { Encoding = Encoding.UTF8 };
-            if (auth)
+            string data = null;
+            WebException error = null;
+            using (WebClient client = new WebClient { Encoding = Encoding.UTF8 })
             {
-                client.Headers["channel"] = CHANNEL;
-                client.Headers["userName"] = AppData.UserName;
-                client.Headers["token"] = AppData.Token;
-            }
-            client.UploadValuesCompleted += (sender, e) =>
-            {
-                client.Dispose();
-                // The callbacks write to the local database on this thread; an exception from them is logged so that
-                // it does not end the service.
+                if (auth)
+                {
+                    client.Headers["channel"] = CHANNEL;
+                    client.Headers["userName"] = AppData.UserName;
+                    client.Headers["token"] = AppData.Token;
+                }
                 try
                 {
-                    if (e.Error != null || e.Cancelled)
-                    {
-                        httpClientDelegate.HandleFailureResponse(e.Error ?? new OperationCanceledException(), tagId, pjsbInfo);
-                    }
-                    else
-                    {
-                        httpClientDelegate.ReceiveResponse(Encoding.UTF8.GetString(e.Result), tagId, pjsbInfo);
-                    }
+                    data = Encoding.UTF8.GetString(client.UploadValues(uri, values ?? new NameValueCollection()));
                 }
-                catch (Exception ex)
+                catch (WebException ex)
                 {
-                    Util.WriteLog(tagId + "," + uri + "," + ex);
+                    error = ex;
                 }
-            };
-            client.UploadValuesAsync(uri, values ?? new NameValueCollection());
+            }
+            if (error != null)
+            {
+                HttpClientDelegate.HandleFailureResponse(error, TagId, pjsbInfo);
+            }
+            else
+            {
+                HttpClientDelegate.ReceiveResponse(data, TagId, pjsbInfo);
+            }
         }
     }
 }
