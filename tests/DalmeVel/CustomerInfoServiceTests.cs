@@ -31,8 +31,8 @@ namespace Tests.DalmeVel
 
             var service = new CustomerInfoService();
             List<Customer> synced = null;
-            service.SyncCustomerAsync(1, 1000);
             service.SyncCustomerCompleted += (s, e) => synced = e.Result;
+            service.SyncCustomerAsync(1, 1000);
             Assert.NotNull(ServerFixture.WaitFor(() => synced));
             Assert.True(synced.Single(c => c.id == "kh002").ExistInLocal);
             Assert.False(synced.Single(c => c.id == "kh001").ExistInLocal);
