@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Common.Model;
+using DalmeVel.Utilities;
 using MelreMex;
 using MelreMex.Model;
 using MelreMex.NetworkService;
