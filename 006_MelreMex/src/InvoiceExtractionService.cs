@@ -257,6 +257,8 @@ namespace MelreMex
             //启动用户登录检查定时器
             loginCheckTimer.Enabled = true;
             loginCheckTimer.Start();
+            //监视税控设备的插拔
+            ezUSB.AddUSBEventWatcher(USBEventHandler, USBEventHandler, new TimeSpan(0, 0, 3));
             // The timers are already running. The first scan, upload and extraction below run
             // inside OnStart, so the service stays start-pending until they return, and a timer
             // tick can run alongside them.

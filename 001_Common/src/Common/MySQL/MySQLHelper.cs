@@ -1,3 +1,4 @@
+using MelreMex.NetworkService;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;
 using System.Data;
@@ -9,7 +10,7 @@ namespace Common.MySQL
         private static string connectionStrings;
         private static void SetConnectionString()
         {
-            connectionStrings = "server=192.168.20.250;user=root;password=YOUR_PASSWORD;Database=mbusbdb;Port=3306;charset=utf8;SslMode=None";
+            connectionStrings = "server=" + AppData.MySqlServer + ";user=root;password=YOUR_PASSWORD;Database=mbusbdb;Port=3306;charset=utf8;SslMode=None";
         }
         public static DataTable ExecuteQuery(string sql, MySqlParameter[] paras)
         {

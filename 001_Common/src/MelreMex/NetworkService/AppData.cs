@@ -95,6 +95,11 @@ namespace MelreMex.NetworkService
         public static bool IsSKTG { get; set; } = bool.Parse(Setting("isSKTG", "false"));
 
         /// <summary>
+        /// 税控柜的MySQL服务器(库mbusbdb)
+        /// </summary>
+        public static string MySqlServer { get; set; } = Setting("mysqlServer", "192.168.20.250");
+
+        /// <summary>
         /// 当天已读库、已读盘的税号
         /// </summary>
         public static List<string> ExtractedDBTodayList { get; set; } = new List<string>();
