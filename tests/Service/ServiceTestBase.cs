@@ -71,6 +71,7 @@ namespace Tests.Service
             AppData.ConnName = ConnName.SQLite;
             AppData.Token = AppData.UserName = AppData.PassWord = null;
             AppData.NsrsbhOnLine = AppData.InvoiceSoftwarePaths = string.Empty;
+            AppData.IsSKTG = false;
             AppData.ExtractedDBTodayList.Clear();
             AppData.ExtractedSkpTodayList.Clear();
             Environment.SetEnvironmentVariable("DEVICE_FILE", null);
