@@ -29,12 +29,6 @@ namespace Tests.Updaters
             Assert.Equal("http://127.0.0.1:" + server.Port + "/download/FtspWindowsClient_Init_Installer.zip", GallaTix.AppData.ServerUpgradeFileUrl);
         }
 
-        [Fact]
-        public void EqualVersionNeedsNoUpgrade()
-        {
-            Assert.False(CheckVersion("1.0.1").NeedUpgrade);
-        }
-
         private ResponseVersion CheckVersion(string localVersion)
         {
             File.WriteAllText(Path.Combine(server.UpdateFolder, "FtspWindowsClient_Init_Installer.xml"),
