@@ -36,7 +36,14 @@ namespace DalmeVel.Utilities
 
         public static string GetTotalPhysicalMemory()
         {
-            return ReadRegistry(Registry.LocalMachine, @"HARDWARE\RESOURCEMAP\System Resources\Physical Memory", ".Translated");
+            try
+            {
+                return new Microsoft.VisualBasic.Devices.ComputerInfo().TotalPhysicalMemory.ToString();
+            }
+            catch (Exception)
+            {
+                return string.Empty;
+            }
         }
 
         public static string GetSystemType()
