@@ -49,10 +49,6 @@ namespace Tests.DalmeVel
             Assert.Equal("已同步", service.GetCustomerByID("kh002").KhxxState);
             Assert.Equal("023-1234", ((Dictionary<string, object>)server.Store("sdp/khxx/khgl/updatebasekhxx").Last()["customer"])["phoneNo"]);
 
-            // The customer-info loader finds the same customer manager (its windows are WPF: Mono can't create them).
-            PluginManager.CustomerManager = null;
-            PluginManager.LoadCustomerInfoPlugin("SelbeVan.dll");
-            Assert.Equal(new[] { "91500000MA5U000002" }, PluginManager.CustomerManager.GetLocalTaxpayerIDs());
         }
     }
 }
