@@ -48,7 +48,6 @@ namespace Tests.DalmeVel
             Assert.True(ServerFixture.WaitFor(() => taxes).success);
             Assert.Equal("已同步", service.GetCustomerByID("kh002").KhxxState);
             Assert.Equal("023-1234", ((Dictionary<string, object>)server.Store("sdp/khxx/khgl/updatebasekhxx").Last()["customer"])["phoneNo"]);
-
         }
     }
 }
