@@ -11,8 +11,7 @@
 //                                   fields (and query string), or multipart for sdp/wjxx/wjgl/upload. Every call
 //                                   but the sign-in needs the "token" header of a sign-in, else errCode 00020000008.
 //   GET /download/<file>            a file of the update folder (FtspWindowsClient_Init_Installer.xml / .zip).
-//   GET|POST /service/getIpInfo.php?ip=, /iplookup/iplookup.php, /cityjson
-//                                   the http IP lookups (taobao, sina, sohu) for the caller's address (or ip=), with
+//   GET /service/getIpInfo.php?ip=  the http IP lookup (taobao) for the caller's address (or ip=), with
 //                                   the seed's "region"; answered on any host name pointed at this machine.
 //   GET /stub/store/<relative path> JSON array of what was stored for that endpoint (JSON fields parsed), e.g.
 //                                   /stub/store/sap/fpxx/xxfp/importFpXxFromKhd; the SMS codes issued are under
@@ -40,10 +39,10 @@ namespace ServerStub
         private static string updateFolder;
 
         /// <summary>
-        /// The http IP lookups of IpInfosApiService and LogRecordService (hosts ip.taobao.com, int.dpool.sina.com.cn,
-        /// pv.sohu.com): they answer the caller's address with the seed's "region".
+        /// The http IP lookup of IpInfosApiService (host ip.taobao.com), called at each login: it answers the caller's
+        /// address with the seed's "region".
         /// </summary>
-        private static readonly string[] IpLookups = { "/service/getIpInfo.php", "/iplookup/iplookup.php", "/cityjson" };
+        private static readonly string[] IpLookups = { "/service/getIpInfo.php" };
 
         private static Dictionary<string, object> region;
 
@@ -157,14 +156,6 @@ namespace ServerStub
         private static string IpLookup(string path, string ip)
         {
             Func<string, object> part = key => region.ContainsKey(key) ? region[key] : string.Empty;
-            if (path == "/iplookup/iplookup.php")
-            {
-                return "var remote_ip_info = " + Json.Serialize(new { ret = 1, start = ip, end = ip, country = part("country"), province = part("province"), city = part("city"), district = string.Empty, isp = part("isp"), type = string.Empty, desc = string.Empty }) + ";";
-            }
-            if (path == "/cityjson")
-            {
-                return "var returnCitySN = " + Json.Serialize(new { cip = ip, cid = part("cid"), cname = part("city") }) + ";";
-            }
             return Json.Serialize(new { code = 0, data = new { ip, country = part("country"), region = part("province"), city = part("city"), isp = part("isp") } });
         }
 

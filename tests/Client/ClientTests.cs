@@ -156,6 +156,7 @@ namespace Tests.Client
             Assert.Equal("赵营销", ServerFixture.WaitFor(() => name));
         }
 
+        /// <summary>C7, and DalmeVel's CustomerInfoService calls (D4) as the main window makes them.</summary>
         [Fact]
         public void C7_DataSyncUploadsTheLocalCustomersAndListsTheOthers()
         {
@@ -189,6 +190,7 @@ namespace Tests.Client
             Assert.True(ServerFixture.WaitFor(() => taxes).success);
             Assert.Equal("重庆市渝中区", ((Dictionary<string, object>)server.Store("sdp/khxx/khgl/updatebasekhxx").Last()["customer"])["address"]);
             Assert.Equal("kh003", server.Store("sdp/khxx/khgl/importszhdxx").Last()["khId"]);
+            Assert.Equal("已同步", cis.GetCustomerByID("kh003").KhxxState);
 
             // MessageWindow lists the customers not found locally.
             Assert.Equal(new[] { "kh001", "kh002" }, CustomerInfoService.Customers.FindAll(t => t.ExistInLocal == false).Select(c => c.id).OrderBy(id => id));
