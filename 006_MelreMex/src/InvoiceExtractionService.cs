@@ -273,6 +273,8 @@ namespace MelreMex
             Util.GetPjsbPath();
             //删除指定月份之前上传的票据识别记录
             Util.DeletePjsbMoreThan(AppData.DeleteMorethanMonths);
+            //服务即发票提取包：将最近一次登录用户的安装提取包标志改为已安装
+            DALSQLiteFactory.Instance.CreateUserStorageInstance().UpdateInstallationFlag(Util.GetLastUser().Item1);
             //开始票据识别图片操作
             ScanPjsbOperation();
             //开始上传票据识别识别记录

@@ -33,8 +33,21 @@ static char *dev_get(FILE *f, const char *key, const char *def)
     return v ? v : def ? strdup(def) : NULL;
 }
 
+/* Whether the device of description f is attached: while a hub port is open (interface.c keeps its
+   "<id>:<port>" in DEVICE_HUB_PORT), only a device whose description has that "port=" line is. */
+static int dev_on_port(FILE *f)
+{
+    const char *open = getenv("DEVICE_HUB_PORT");
+    char *v;
+    int on = !open;
+    for (rewind(f); !on && (v = dev_next(f, "port")); free(v))
+        on = strcmp(v, open) == 0;
+    return on;
+}
+
 /* Opens the description file of DEVICE_FILE that is the (skip+1)-th to have a "kind=" line and puts
-   its name in path. NULL means no such device is attached. */
+   its name in path. NULL means no such device is attached; the hub's own "port" lookups see every
+   description. */
 static FILE *dev_open(const char *kind, int skip, char *path, size_t size)
 {
     const char *p = getenv("DEVICE_FILE"), *e;
@@ -45,7 +58,7 @@ static FILE *dev_open(const char *kind, int skip, char *path, size_t size)
         snprintf(path, size, "%.*s", (int)(e - p), p);
         if (!(f = fopen(path, "r")))
             continue;
-        if ((v = dev_get(f, kind, NULL)) && skip-- == 0) {
+        if ((v = dev_get(f, kind, NULL)) && (strcmp(kind, "port") == 0 || dev_on_port(f)) && skip-- == 0) {
             free(v);
             return f;
         }

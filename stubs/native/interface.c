@@ -1,6 +1,7 @@
 /* Stand-in for interface.dll, the USB hub that switches tax devices on and off by port (Cdecl).
    The hub has the ports given by the "port=<device id>:<port>" lines of the DEVICE_FILE
-   descriptions: open_usbport and close_usbport return 0 only for such a pair, 1 otherwise. Every
+   descriptions: open_usbport and close_usbport return 0 only for such a pair, 1 otherwise. While a
+   port is open only the device on it is attached (device.h); closing it attaches them all again. Every
    call is appended to "<first DEVICE_FILE path>.log" as "initial", "open <id> <port> <result>",
    "close <id> <port> <result>" or "clean", so that a run or a test sees which port was switched. */
 #include "device.h"
@@ -34,6 +35,10 @@ static int hub_port(const char *what, const char *id, int port)
             found = strcmp(v, pair) == 0;
         fclose(f);
     }
+    if (found && strcmp(what, "open") == 0)
+        setenv("DEVICE_HUB_PORT", pair, 1);
+    else if (found)
+        unsetenv("DEVICE_HUB_PORT");
     return hub_log(what, id ? id : "", port, found ? 0 : 1);
 }
 

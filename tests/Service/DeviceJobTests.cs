@@ -73,20 +73,24 @@ namespace Tests.Service
         }
 
         [Fact]
-        public void S10_InHubModeThePassOpensAndClosesThePortThatTheTableGivesForTheTaxNumber()
+        public void S10_InHubModeThePassOpensThePortThatTheTableGivesForEachTaxNumberAndReadsTheDiskOnIt()
         {
             Register("91500000SA000001", "2");
+            Register("91500000SA000002", "2");
             string disk = Attach("disk", "nsrsbh=91500000SA000001", "skpbh=661500000010", "swjgdm=15001000000", "blxx=0000010000000", "returncode=0",
                 "port=HUB-01:3", Inv("10000001", DateTime.Today, "91500000SA000001", "办公用品"));
+            Attach("disk2", "nsrsbh=91500000SA000002", "skpbh=661500000011", "swjgdm=15001000000", "blxx=0000010000000", "returncode=0",
+                "port=HUB-01:4", Inv("10000002", DateTime.Today, "91500000SA000002", "咨询费"));
             Hub("91500000SA000001", "HUB-01", 3);
+            Hub("91500000SA000002", "HUB-01", 4);
             AppData.IsSKTG = true;
             LogIn();
 
             NewService().Tick("ExtractionTimer_Elapsed");
 
-            Assert.Equal(new[] { "initial", "open HUB-01 3 0", "close HUB-01 3 0", "clean" }, File.ReadAllLines(disk + ".log"));
-            Assert.Equal("10000001", StoredInvoices().Single().fphm);
-            Assert.Equal("661500000010", DALSQLiteFactory.Instance.CreateSoftwarePathStorage().GetSoftwarePaths().Single().skpbh);
+            Assert.Equal(new[] { "initial", "open HUB-01 3 0", "close HUB-01 3 0", "open HUB-01 4 0", "close HUB-01 4 0", "clean" }, File.ReadAllLines(disk + ".log"));
+            Assert.Equal(new[] { "10000001", "10000002" }, StoredInvoices().Select(i => i.fphm));
+            Assert.Equal(new[] { "661500000010", "661500000011" }, DALSQLiteFactory.Instance.CreateSoftwarePathStorage().GetSoftwarePaths().Select(p => p.skpbh).OrderBy(b => b));
         }
 
         [Fact]

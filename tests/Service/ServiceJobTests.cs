@@ -31,7 +31,7 @@ namespace Tests.Service
             string receipts = Directory.CreateDirectory(Path.Combine(Folder, "receipts")).FullName;
             File.WriteAllBytes(Path.Combine(receipts, "s1.jpg"), new byte[] { 0xff, 0xd8, 1 });
             DALSQLiteFactory.Instance.CreatePJSBStorage().SavePjsbPath(new PjsbPathInfo { path = receipts });
-            SaveUser(receipts: true);
+            SaveUser();
 
             NewService().Start();
 
@@ -51,7 +51,7 @@ namespace Tests.Service
             File.WriteAllText(Path.Combine(receipts, "note.txt"), "x");
             File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(receipts, "old")).FullName, "c.jpg"), new byte[] { 3 });
             DALSQLiteFactory.Instance.CreatePJSBStorage().SavePjsbPath(new PjsbPathInfo { path = receipts });
-            SaveUser(receipts: false);
+            SaveUser();
             var service = NewService();
 
             service.Tick("ScanPjsbTimer_Elapsed");
@@ -65,15 +65,15 @@ namespace Tests.Service
         }
 
         [Fact]
-        public void S3_ReceiptsAreUploadedAsTheLastUserWithTheirRecords()
+        public void S3_TheServiceMarksTheLastUserInstalledAndUploadsTheReceiptsAsThatUserWithTheirRecords()
         {
             string receipts = Directory.CreateDirectory(Path.Combine(Folder, "receipts")).FullName;
             byte[] image = { 0xff, 0xd8, 0xff, 0xe0, 3, 3 };
             File.WriteAllBytes(Path.Combine(receipts, "s3.jpg"), image);
             DALSQLiteFactory.Instance.CreatePJSBStorage().SavePjsbPath(new PjsbPathInfo { path = receipts });
-            SaveUser(receipts: true);
+            SaveUser();
 
-            NewService().Tick("ScanPjsbTimer_Elapsed");
+            NewService().Start();
 
             PjsbInfo row = DALSQLiteFactory.Instance.CreatePJSBStorage().GetAllIPjsbs(new PjsbInfo { smjbh = "s3.jpg" }, 0, 0).Single();
             Assert.Equal("1", row.sczt);
@@ -95,7 +95,7 @@ namespace Tests.Service
                 smdate = DateTime.Now.AddMonths(-monthsAgo).ToString("yyyy-MM-dd HH:mm:ss"), createdate = DateTime.Now.AddMonths(-monthsAgo).ToString("yyyy-MM-dd HH:mm:ss")
             };
             storage.CreateByList(new List<PjsbInfo> { receipt("old.jpg", "1", 4), receipt("recent.jpg", "1", 2), receipt("waiting.jpg", "3", 4) });
-            SaveUser(receipts: false);
+            SaveUser();
             AppData.DeleteMorethanMonths = 3;
 
             NewService().Start();
@@ -159,10 +159,10 @@ namespace Tests.Service
         [Fact]
         public void S11_TheLoginCheckLogsInAgainWithoutASessionOrForAnotherUser()
         {
-            SaveUser(receipts: false);
+            SaveUser();
             var service = NewService();
             service.Start();
-            Assert.Null(AppData.Token);
+            AppData.Token = null;
 
             service.Tick("LoginCheckTimer_Elapsed");
             Assert.NotNull(AppData.Token);
@@ -183,7 +183,7 @@ namespace Tests.Service
             string disk = Path.Combine(Folder, "disk.txt");
             File.WriteAllLines(disk, new[] { "nsrsbh=91500000S1300001", "skpbh=661500000013", "nsrmc=重庆示例", "swjgdm=15001000000", "swjgmc=重庆市税务局", "blxx=0000010000000", "returncode=0" });
             Environment.SetEnvironmentVariable("DEVICE_FILE", disk);
-            SaveUser(receipts: false);
+            SaveUser();
             var service = NewService();
             service.Start();
             Assert.Equal("91500000S1300001", AppData.NsrsbhOnLine);

@@ -23,28 +23,31 @@ namespace Tests.Service
         }
 
         [Fact]
-        public void TheWindowRunsFromTwoMonthsBackToMonthEndAndOnlyTodayOnceTheTaxNumberWasReadToday()
+        public void TheWindowRunsFromTwoMonthsBackToMonthEndAndOnceTheTaxNumberWasReadTodayFromTodayToTomorrow()
         {
             DateTime today = DateTime.Today, first = new DateTime(today.AddMonths(-2).Year, today.AddMonths(-2).Month, 1);
             DateTime last = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
-            string db = JspSoftware("91310000W0000001");
+            string db = JspSoftware("91310000W0000001"), skp = SkpSoftware("91500000W0000002");
             JspInvoice(db, "s", "70000001", first, "91310000W0000001", "甲", 1.0);
             JspInvoice(db, "s", "70000002", first.AddDays(-1), "91310000W0000001", "乙", 1.0);
             Register("91310000W0000001", "1");
+            Register("91500000W0000002", "2");
             var service = NewService();
 
             service.Tick("ExtractionTimer_Elapsed");
             Assert.Equal(new[] { "70000001" }, StoredInvoices().Select(i => i.fphm));
 
-            JspInvoice(db, "s", "70000003", today, "91310000W0000001", "丙", 1.0);
+            // Issued since the first pass, today at this time; an older one is not read again.
+            JspInvoice(db, "s", "70000003", DateTime.Now, "91310000W0000001", "丙", 1.0);
             JspInvoice(db, "s", "70000004", first, "91310000W0000001", "丁", 1.0);
+            SkpInvoice(skp, "007", "70000005", DateTime.Now, "91500000W0000002");
             service.Tick("ExtractionTimer_Elapsed");
-            Assert.Equal(new[] { "70000001", "70000003" }, StoredInvoices().Select(i => i.fphm));
+            Assert.Equal(new[] { "70000001", "70000003", "70000005" }, StoredInvoices().Select(i => i.fphm));
 
             IInvoiceStorage invoices = DALSQLiteFactory.Instance.CreateInvoiceStorageInstance();
             Assert.Equal(Tuple.Create(first.ToString("yyyy/MM/dd"), last.ToString("yyyy/MM/dd")), invoices.GetStartDateAndEndDate("91310000W0000001", KPRJLX.SKP, true));
             AppData.ExtractedSkpTodayList.Add("91310000W0000001");
-            Assert.Equal(Tuple.Create(today.ToString("yyyy/MM/dd"), today.ToString("yyyy/MM/dd")), invoices.GetStartDateAndEndDate("91310000W0000001", KPRJLX.SKP, true));
+            Assert.Equal(Tuple.Create(today.ToString("yyyy/MM/dd"), today.AddDays(1).ToString("yyyy/MM/dd")), invoices.GetStartDateAndEndDate("91310000W0000001", KPRJLX.SKP, true));
         }
 
         [Fact]

@@ -93,18 +93,13 @@ namespace Tests.Service
             return host;
         }
 
-        /// <summary>The user the client saved at its last login, with the password remembered; receipts are allowed for
-        /// a user with the invoice extraction installed.</summary>
-        protected static void SaveUser(bool receipts)
+        /// <summary>The user the client saved at its last login, with the password remembered, as its LoginService writes it.</summary>
+        protected static void SaveUser()
         {
             string name = User;
             var users = Repositories.DALSQLiteFactory.Instance.CreateUserStorageInstance();
             users.Delete(name);
             users.Create(new User { ID = string.Empty, LoginName = name, Password = global::DalmeVel.Services.LoginService.Encrypt(UserPassword), LastDate = DateTime.Now, IsRememberPassword = "0", IsFirstExtraction = "1", IsInstalledInvoiceExtraction = "0" });
-            if (receipts)
-            {
-                DALSQLiteFactory.Instance.CreateUserStorageInstance().UpdateInstallationFlag(name);
-            }
         }
 
         /// <summary>Logs in as the service does.</summary>
@@ -144,11 +139,11 @@ CREATE TABLE XXFP_MX (FPHM TEXT, FPMXXH INTEGER, SPBH TEXT, SPMC TEXT, GGXH TEXT
             return db;
         }
 
-        /// <summary>An invoice of the JSP software (fpzl s/c/p/j) with its lines (name, amount) in XXFP_MX.</summary>
+        /// <summary>An invoice of the JSP software (fpzl s/c/p/j, kprq with its time) with its lines (name, amount) in XXFP_MX.</summary>
         protected static void JspInvoice(string db, string fpzl, string fphm, DateTime kprq, string xfsh, params object[] lines)
         {
             Sql(db, "YOUR_DB_PASSWORD", "INSERT INTO XXFP VALUES(@p0, @p1, '3100', @p2, '买方公司', '91310000BUYER0001', '上海 021', '银行 001', 100, '0.13', 13, '收', '复', '开', 'mw', '卖方公司', @p3, '上海', '上海 021', '银行 002', '0', '', 0, 0, 'ZH1');",
-                kprq.ToString("yyyy-MM-dd"), fpzl, fphm, xfsh);
+                kprq.ToString("yyyy-MM-dd HH:mm:ss"), fpzl, fphm, xfsh);
             for (int i = 0; i < lines.Length; i += 2)
             {
                 Sql(db, "YOUR_DB_PASSWORD", "INSERT INTO XXFP_MX VALUES(@p0, @p1, 'SP1', @p2, 'GG', '个', '', '1', '0.13', @p3, 1, '1', 0, 'FL');", fphm, i / 2 + 1, lines[i], lines[i + 1]);
@@ -157,7 +152,7 @@ CREATE TABLE XXFP_MX (FPHM TEXT, FPMXXH INTEGER, SPBH TEXT, SPMC TEXT, GGXH TEXT
 
         /// <summary>
         /// An SKP (税控盘版) installation under Folder\skp: &lt;sh&gt;\&lt;12-digit disk number&gt;.dat, an SQLite file with the
-        /// software's tables zzs_fpkj, zzs_fpkj_mx, zzs_fpkj_qd and jdc_fpkj (kprq as OLE date).
+        /// software's tables zzs_fpkj, zzs_fpkj_mx, zzs_fpkj_qd and jdc_fpkj (kprq as OLE date, its fraction the time).
         /// </summary>
         protected string SkpSoftware(string sh)
         {
@@ -176,10 +171,10 @@ CREATE TABLE jdc_fpkj (fpdm TEXT, fphm TEXT, ghdw TEXT, gfnsrsbh TEXT, bhsj REAL
         {
             if (fpzlDm == "jdc")
             {
-                Sql(db, null, "INSERT INTO jdc_fpkj VALUES('5000', @p0, '买方', '91500000BUYER0001', 200, '0.13', 26, @p1, '开', 'skm', '卖方', @p2, '重庆', '银行', '', '0', '轿车', 'X1', 'E123');", fphm, kprq.Date.ToOADate(), xfsh);
+                Sql(db, null, "INSERT INTO jdc_fpkj VALUES('5000', @p0, '买方', '91500000BUYER0001', 200, '0.13', 26, @p1, '开', 'skm', '卖方', @p2, '重庆', '银行', '', '0', '轿车', 'X1', 'E123');", fphm, kprq.ToOADate(), xfsh);
                 return;
             }
-            Sql(db, null, "INSERT INTO zzs_fpkj VALUES('5000', @p0, @p1, '买方', '91500000BUYER0001', '重庆', '银行', 100.5, 13, @p2, '收', '复', '开', 'skm', '卖方', @p3, '重庆', '银行', '0', '', '0', '0');", fphm, fpzlDm, kprq.Date.ToOADate(), xfsh);
+            Sql(db, null, "INSERT INTO zzs_fpkj VALUES('5000', @p0, @p1, '买方', '91500000BUYER0001', '重庆', '银行', 100.5, 13, @p2, '收', '复', '开', 'skm', '卖方', @p3, '重庆', '银行', '0', '', '0', '0');", fphm, fpzlDm, kprq.ToOADate(), xfsh);
             Sql(db, null, "INSERT INTO zzs_fpkj_mx VALUES('5000', @p0, 'SP1', '服务费', 'GG', '次', '', '1', '0.13', 100.5, 13, '100.5', '0', '1');", fphm);
         }
 

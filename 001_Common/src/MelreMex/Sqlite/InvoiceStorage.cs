@@ -355,8 +355,10 @@ namespace MelreMex.Sqlite
 
 
             // When this tax number was already extracted today from the same source (database or
-            // SKP, chosen by isReadSKP), only today is fetched. The second test uses a
-            // non-short-circuit &, and the result is the same for bools.
+            // SKP, chosen by isReadSKP), only today is fetched: from today to tomorrow, because the
+            // readers compare with between on dates that carry a time, so an end at today's midnight
+            // would miss the invoices issued later today. The second test uses a non-short-circuit &, and the
+            // result is the same for bools.
             if ((NetworkService.AppData.ExtractedDBTodayList.Contains(sh) && !isReadSKP) || (NetworkService.AppData.ExtractedSkpTodayList.Contains(sh) & isReadSKP))
             {
                 switch (kprjLx)
@@ -365,12 +367,12 @@ namespace MelreMex.Sqlite
                         try
                         {
                             StartDate = DateTime.Now.ToString("yyyy-MM-dd");
-                            EndDate = DateTime.Now.ToString("yyyy-MM-dd");
+                            EndDate = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
                         }
                         catch
                         {
                             StartDate = DateTime.Now.ToString("yyyy/MM/dd");
-                            EndDate = DateTime.Now.ToString("yyyy/MM/dd");
+                            EndDate = DateTime.Now.AddDays(1).ToString("yyyy/MM/dd");
                         }
                         break;
                     // SKP takes slash-separated dates; the other types take dash-separated ones.
@@ -379,12 +381,12 @@ namespace MelreMex.Sqlite
                         try
                         {
                             StartDate = DateTime.Now.ToString("yyyy/MM/dd");
-                            EndDate = DateTime.Now.ToString("yyyy/MM/dd");
+                            EndDate = DateTime.Now.AddDays(1).ToString("yyyy/MM/dd");
                         }
                         catch
                         {
                             StartDate = DateTime.Now.ToString("yyyy-MM-dd");
-                            EndDate = DateTime.Now.ToString("yyyy-MM-dd");
+                            EndDate = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
                         }
                         break;
                     default:
