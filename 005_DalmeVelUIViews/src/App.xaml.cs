@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Windows;
 using Common;
 using DalmeVel.Services;
@@ -13,8 +14,8 @@ namespace DalmeVel.UI
     public partial class App : Application
     {
         /// <summary>
-        /// Sets what LogonWindow reads (system info, local version, version text; the server settings come from
-        /// the .config through AppData), starts the version check that sets AppData.IsForcibly for the login,
+        /// Sets what LogonWindow reads (system info with the product type, local version, version text; the server
+        /// settings come from the .config through AppData), starts the version check that sets AppData.IsForcibly for the login,
         /// and opens LogonWindow.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
@@ -23,6 +24,8 @@ namespace DalmeVel.UI
             // NoTabHeight unset (negative): MainWindow keeps its 40 px title row, which holds its buttons and menus
             // (SystemInfo's default 0 would remove that row).
             SystemInfo systemInfo = new SystemInfo { NoTabHeight = -1 };
+            // The host program's product: productType of the .config (a ProductType name), Program when absent.
+            systemInfo.ProductType = (ProductType)Enum.Parse(typeof(ProductType), ConfigurationManager.AppSettings["productType"] ?? "Program");
             SystemInfoManager.systemInfo = systemInfo;
 
             // System.ini [LocalVersion] Version is written by the updaters (JalnoVik, GallaTix) beside the client.

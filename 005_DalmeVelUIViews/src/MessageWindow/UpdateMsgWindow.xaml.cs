@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.Windows;
 using DalmeVel.Services;
+using DalmeVel.Utilities;
 
 namespace DalmeVel.UI.Views.MessageWindow
 {
@@ -16,8 +18,16 @@ namespace DalmeVel.UI.Views.MessageWindow
             txtContent.Text = (AppData.VersionContent ?? string.Empty).Replace(";", Environment.NewLine);
         }
 
-        private void btnClose_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// 升级：如主窗口的检查更新，启动客户端旁的 JalnoVik，由它关闭客户端。
+        /// </summary>
+        private void btnUpgrade_Click(object sender, RoutedEventArgs e)
         {
+            if (!RunThirdAppliaction.IsRun("JalnoVik"))
+            {
+                Process.Start(System.Windows.Forms.Application.StartupPath + "\\" + "JalnoVik.exe",
+                    AppData.ServerDownLoadUrl + "&" + AppData.ServerVersion + "&" + AppData.VersionContent + "&" + AppData.LocalVersion + "&" + AppData.IsForcibly.ToString());
+            }
             Close();
         }
     }
