@@ -15,8 +15,8 @@ namespace DalmeVel.UI
     {
         /// <summary>
         /// Sets what LogonWindow reads (system info with the product type, local version, version text; the server
-        /// settings come from the .config through AppData), starts the version check that sets AppData.IsForcibly for the login,
-        /// and opens LogonWindow.
+        /// settings come from the .config through AppData), starts the version check that sets AppData.IsForcibly
+        /// for the login, and opens LogonWindow.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
