@@ -79,6 +79,10 @@ namespace MelreMex
         /// 服务操作的时间戳
         /// </summary>
         private static DateTime olddate; 
+        /// <summary>
+        /// 发票提取锁：同一时间只运行一次提取
+        /// </summary>
+        private readonly object extractLock = new object();
 
         /// <summary>
         /// 用户名名称
@@ -248,7 +252,7 @@ namespace MelreMex
             //启用并启动发票提取定时器
             extractionTimer.Enabled = true;
             // Elapsed is raised on a thread-pool thread at every interval, whether or not the
-            // previous call has finished.
+            // previous call has finished; ExtractOperation skips a tick while a pass is running.
             extractionTimer.AutoReset = true;
             extractionTimer.Start();
             //启动扫描票据识别图片定时器
@@ -260,8 +264,8 @@ namespace MelreMex
             //监视税控设备的插拔
             ezUSB.AddUSBEventWatcher(USBEventHandler, USBEventHandler, new TimeSpan(0, 0, 3));
             // The timers are already running. The first scan, upload and extraction below run
-            // inside OnStart, so the service stays start-pending until they return, and a timer
-            // tick can run alongside them.
+            // inside OnStart, so the service stays start-pending until they return; a scan tick can
+            // run alongside them, an extraction tick is skipped until the first pass has ended.
             AppData.IsFirstUploadedByToday = true; //服务启动，新的一天第一次上传
             AppData.IsExtractedByToday = false; //服务启动，新的一天第一次提取
             #region 第一次服务启动先执行
@@ -438,6 +442,18 @@ namespace MelreMex
         [HandleProcessCorruptedStateExceptions]
         private void ExtractOperation()
         {
+            // A tick that comes while a pass is still running is skipped, so two passes never
+            // switch the interface and the ports under each other; the lock is released when the
+            // pass ends, also after an exception.
+            if (!System.Threading.Monitor.TryEnter(extractLock))
+            {
+                return;
+            }
+            // The port opened for the current path and whether the interface is initialised, so
+            // the catch below can release them when a pass fails halfway.
+            int deviceReturnCode = 1;//usb端口连接失败:1;成功:0
+            Tuple<string, int> deviceIDAndPort = new Tuple<string, int>(string.Empty, 0);
+            bool isInterfaceInitialized = false;
             // HandleProcessCorruptedStateExceptions lets the catch below also receive
             // corrupted-state exceptions, such as access violations, raised inside the native
             // interface.dll calls. .NET 4 otherwise does not hand these to catch blocks.
@@ -468,12 +484,13 @@ namespace MelreMex
                 // This call must come before any open_usbport call; clean_interface after the loop
                 // releases it.
                 initial_interface();
+                isInterfaceInitialized = true;
                 foreach (SoftwarePathInfo info in Util.SoftwarePaths)
                 {
                     // The code stays 1 unless a port was actually opened, so close_usbport is
                     // called only for opened ports.
-                    int deviceReturnCode = 1;//usb端口连接失败:1;成功:0
-                    Tuple<string, int> deviceIDAndPort = new Tuple<string, int>(string.Empty, 0);
+                    deviceReturnCode = 1;
+                    deviceIDAndPort = new Tuple<string, int>(string.Empty, 0);
                     if (AppData.IsSKTG)
                     {
                         // A port is opened only when the stored device ID is non-empty and the
@@ -570,9 +587,11 @@ namespace MelreMex
                     {
                         // The port is closed only when open_usbport returned 0.
                         close_usbport(deviceIDAndPort.Item1, deviceIDAndPort.Item2);
+                        deviceReturnCode = 1;
                     }
                 }
                 clean_interface();
+                isInterfaceInitialized = false;
                 // Invoices are uploaded once, after all paths. Without a token, the upload waits
                 // for the login callback, which uses the AppData credentials.
                 if (AppData.Token == null)
@@ -593,6 +612,19 @@ namespace MelreMex
             catch (Exception ex)
             {
                 Util.WriteLog(ex.Message + ex.StackTrace.ToString());
+                //提取中断时关闭已打开的端口并清除接口
+                if (deviceReturnCode == 0)
+                {
+                    close_usbport(deviceIDAndPort.Item1, deviceIDAndPort.Item2);
+                }
+                if (isInterfaceInitialized)
+                {
+                    clean_interface();
+                }
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(extractLock);
             }
         }
 

@@ -144,6 +144,28 @@ namespace Tests.Service
             Assert.Equal(new[] { "83000001", "83000002" }, StoredInvoices().Select(i => i.fphm));
         }
 
+        [Fact]
+        public void InHubModeATickWhileAPassRunsIsSkippedAndTheNextTickRunsAPass()
+        {
+            SkpInvoice(SkpSoftware("91500000SB000001"), "007", "11000001", DateTime.Today, "91500000SB000001");
+            Register("91500000SB000001", "2");
+            string hub = Attach("hub", "port=HUB-01:5");
+            Hub("91500000SB000001", "HUB-01", 5);
+            AppData.IsSKTG = true;
+            var service = NewService();
+            var first = new System.Threading.Thread(() => service.Tick("ExtractionTimer_Elapsed"));
+
+            first.Start();
+            // The first pass has opened the port and waits two seconds on it.
+            System.Threading.SpinWait.SpinUntil(() => File.Exists(hub + ".log") && File.ReadAllText(hub + ".log").Contains("open"), 10000);
+            service.Tick("ExtractionTimer_Elapsed");
+            first.Join();
+            service.Tick("ExtractionTimer_Elapsed");
+
+            string[] pass = { "initial", "open HUB-01 5 0", "close HUB-01 5 0", "clean" };
+            Assert.Equal(pass.Concat(pass), File.ReadAllLines(hub + ".log"));
+        }
+
         /// <summary>
         /// A device description in Folder (the format of stubs/native/device.h), attached after those attached before:
         /// DEVICE_FILE lists them joined by ':'.
