@@ -45,22 +45,26 @@ namespace ReadAreaCode
             string strToDate = extractPeriod.Item2;
             DateTime toDate;
             DateTime.TryParse(strToDate, out toDate);
-            double toDatenum = toDate.ToOADate();
+            // The end day is read whole: the range stops before the midnight that follows it.
+            double toDatenum = toDate.AddDays(1).ToOADate();
 
             try
             {
                 // The connection is opened and closed around each query, so every call reads the
                 // file afresh rather than sharing an open handle.
                 Constants.OpenDatabase(databasePath, nsrsbh, path);
-                // "between" includes both ends. A to-date with no time part gives a whole day
-                // number, so the range ends at that day's midnight.
-                dt = Constants.ExecuteQuery(string.Concat("SELECT fpdm,fphm,fpzl_dm,gf_nsrmc,gf_nsrsbh,gf_dzdh,gf_yhzh,hjje,se,kprq,skr,fhr,kpr,skm,xf_nsrmc,xf_nsrsbh,xf_dzdh,xf_yhzh,kpjh,bz,fpzt,qdbz FROM zzs_fpkj where kprq between '", fromDatenum, "' and '", toDatenum, "'"));
-                Constants.CloseDatabase();
+                // The start is included; the end is the midnight after the to-date, so invoices
+                // issued during the to-date's day are read too.
+                dt = Constants.ExecuteQuery(string.Concat("SELECT fpdm,fphm,fpzl_dm,gf_nsrmc,gf_nsrsbh,gf_dzdh,gf_yhzh,hjje,se,kprq,skr,fhr,kpr,skm,xf_nsrmc,xf_nsrsbh,xf_dzdh,xf_yhzh,kpjh,bz,fpzt,qdbz FROM zzs_fpkj where kprq >= '", fromDatenum, "' and kprq < '", toDatenum, "'"));
             }
             catch (Exception e)
             {
                 // Any failure reaches the caller. ExtractionBW then turns it into a -1 result.
                 throw e;
+            }
+            finally
+            {
+                Constants.CloseDatabase();
             }
             return dt;
         }
@@ -89,12 +93,14 @@ namespace ReadAreaCode
                 {
                     dt = Constants.ExecuteQuery("SELECT fpdm,fphm,spbm,spmc,ggxh,jldw,spsm,spsl,sl,je,se,spdj,hsbz,fpmxxh FROM zzs_fpkj_mx");
                 }
-                
-                Constants.CloseDatabase();
             }
             catch (Exception e)
             {
                 throw e;
+            }
+            finally
+            {
+                Constants.CloseDatabase();
             }
             // The whole detail table is loaded and then filtered in memory by invoice code and
             // number. A pair with no rows gives null rather than an empty table.
@@ -127,19 +133,23 @@ namespace ReadAreaCode
             string strToDate = extractPeriod.Item2;
             DateTime toDate;
             DateTime.TryParse(strToDate, out toDate);
-            double toDatenum = toDate.ToOADate();
+            // The end day is read whole: the range stops before the midnight that follows it.
+            double toDatenum = toDate.AddDays(1).ToOADate();
             try
             {
                 Constants.OpenDatabase(databasePath, nsrsbh, path);
                 // The motor-vehicle table uses its own column names for buyer, amount and tax.
                 // JDCInvoicesConverter maps them onto the same output element names as VAT
                 // invoices.
-                dt = Constants.ExecuteQuery(string.Concat("SELECT fpdm,fphm,ghdw,gfnsrsbh,bhsj,zzssl,zzsse,kprq,kpr,skm,xf_nsrmc,xf_nsrsbh,xf_dz,xf_khyh,bz,fpzt,cllx,cpxh,fdjhm FROM jdc_fpkj where kprq between '", fromDatenum, "' and '", toDatenum, "'"));
-                Constants.CloseDatabase();
+                dt = Constants.ExecuteQuery(string.Concat("SELECT fpdm,fphm,ghdw,gfnsrsbh,bhsj,zzssl,zzsse,kprq,kpr,skm,xf_nsrmc,xf_nsrsbh,xf_dz,xf_khyh,bz,fpzt,cllx,cpxh,fdjhm FROM jdc_fpkj where kprq >= '", fromDatenum, "' and kprq < '", toDatenum, "'"));
             }
             catch (Exception e)
             {
                 throw e;
+            }
+            finally
+            {
+                Constants.CloseDatabase();
             }
 
             return dt;

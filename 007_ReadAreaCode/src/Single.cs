@@ -193,7 +193,9 @@ namespace ReadAreaCode
         private DataTable GetInvoiceMain(Tuple<string, string> extractPeriod)
         {
             DataTable dt = null;
-            string sql = "select * from XXFP where kprq between @begin and @end";
+            // KPRQ carries the time of issue, so the range stops before the midnight after the end
+            // day, and invoices issued during that day are read too.
+            string sql = "select * from XXFP where kprq >= @begin and kprq < @end";
             using (SQLiteConnection connection = new SQLiteConnection(connectionString))
             {
                 connection.Open();
@@ -204,7 +206,7 @@ namespace ReadAreaCode
                     using (SQLiteCommand command = new SQLiteCommand(sql, connection))
                     {
                         command.Parameters.AddWithValue("@begin", extractPeriod.Item1);
-                        command.Parameters.AddWithValue("@end", extractPeriod.Item2);
+                        command.Parameters.AddWithValue("@end", Convert.ToDateTime(extractPeriod.Item2).AddDays(1).ToString("yyyy-MM-dd"));
                         using (SQLiteDataReader reader = command.ExecuteReader())
                         {
                             dt = new DataTable();
@@ -215,7 +217,13 @@ namespace ReadAreaCode
                 }
                 catch (SQLiteException)
                 {
-                    dt.Dispose();
+                    // The query failed before the table was made, or while loading it: no table,
+                    // not a partial one, is returned.
+                    if (dt != null)
+                    {
+                        dt.Dispose();
+                        dt = null;
+                    }
                     transaction.Rollback();
                 }
             }
@@ -248,7 +256,12 @@ namespace ReadAreaCode
                 }
                 catch (SQLiteException)
                 {
-                    dt1.Dispose();
+                    // Without the list's rows the lines are read from XXFP_MX below.
+                    if (dt1 != null)
+                    {
+                        dt1.Dispose();
+                        dt1 = null;
+                    }
                     transaction.Rollback();
                 }
             }
@@ -278,7 +291,11 @@ namespace ReadAreaCode
                     }
                     catch (SQLiteException)
                     {
-                        dt2.Dispose();
+                        if (dt2 != null)
+                        {
+                            dt2.Dispose();
+                            dt2 = null;
+                        }
                         transaction.Rollback();
                     }
                 }

@@ -51,6 +51,33 @@ namespace Tests.Service
         }
 
         [Fact]
+        public void InvoicesIssuedDuringTheWindowsLastDayAreRead()
+        {
+            DateTime today = DateTime.Today, last = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            JspInvoice(JspSoftware("91310000E0000001"), "s", "71000001", last.AddHours(10), "91310000E0000001", "甲", 1.0);
+            SkpInvoice(SkpSoftware("91500000E0000002"), "007", "71000002", last.AddHours(10), "91500000E0000002");
+            Register("91310000E0000001", "1");
+            Register("91500000E0000002", "2");
+
+            NewService().Tick("ExtractionTimer_Elapsed");
+
+            Assert.Equal(new[] { "71000001", "71000002" }, StoredInvoices().Select(i => i.fphm));
+        }
+
+        [Fact]
+        public void WithoutTheListTableTheJspLinesComeFromTheDetailTable()
+        {
+            string db = JspSoftware("91310000Q0000001");
+            Sql(db, "YOUR_DB_PASSWORD", "DROP TABLE XXFP_XHQD;");
+            JspInvoice(db, "s", "72000001", DateTime.Today, "91310000Q0000001", "办公用品", 100.0);
+            Register("91310000Q0000001", "1");
+
+            NewService().Tick("ExtractionTimer_Elapsed");
+
+            Assert.Equal("办公用品", StoredInvoices().Single().invoiceList.Single().spmc);
+        }
+
+        [Fact]
         public void FullInvoicesKeepTheirLinesVehicleInvoicesGetOneAndInvoicesWithoutLinesAreDropped()
         {
             string db = JspSoftware("91310000L0000001");
