@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Text;
 using DalmeVel.Services;
 using DalmeVel.Services.Models;
+using GallaTix.Manager;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace Tests.Updaters
@@ -27,6 +31,23 @@ namespace Tests.Updaters
             Assert.True(CheckVersion("1.0.0").NeedUpgrade);
             Assert.Equal("1.0.1", GallaTix.AppData.ServerVersion);
             Assert.Equal("http://127.0.0.1:" + server.Port + "/download/FtspWindowsClient_Init_Installer.zip", GallaTix.AppData.ServerUpgradeFileUrl);
+        }
+
+        [Fact]
+        public void UnZipWritesFilesOfSubfoldersThatHaveNoFolderEntry()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string zip = folder + ".zip";
+            using (var output = new ZipOutputStream(File.Create(zip)))
+            {
+                byte[] data = Encoding.UTF8.GetBytes("x86");
+                output.PutNextEntry(new ZipEntry("x86/SQLite.Interop.dll"));
+                output.Write(data, 0, data.Length);
+            }
+
+            MethodInfo unZip = typeof(UpdateProgramManager).GetMethod("UnZip", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)unZip.Invoke(new UpdateProgramManager(), new object[] { zip, folder }));
+            Assert.Equal("x86", File.ReadAllText(Path.Combine(folder, "x86", "SQLite.Interop.dll")));
         }
 
         private ResponseVersion CheckVersion(string localVersion)

@@ -200,9 +200,9 @@ namespace GallaTix.Manager
         private static bool IsInsideFolder(string folder, string path)
         {
             string root = Path.GetFullPath(folder);
-            if (!root.EndsWith("\\"))
+            if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                root += "\\";
+                root += Path.DirectorySeparatorChar;
             }
             string fullPath = Path.GetFullPath(path);
             return fullPath.StartsWith(root, StringComparison.OrdinalIgnoreCase);
