@@ -234,6 +234,7 @@ namespace JalnoVik
                                         }
                                         else
                                         {
+                                            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                                             using (FileStream streamWriter = File.Create(fileName))
                                             {
                                                 int size = 2048;

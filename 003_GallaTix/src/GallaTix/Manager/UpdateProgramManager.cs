@@ -143,6 +143,7 @@ namespace GallaTix.Manager
                                             Directory.CreateDirectory(pathToZip);
                                             continue;
                                         }
+                                        Directory.CreateDirectory(Path.GetDirectoryName(pathToZip));
                                         using (FileStream fileWriter = File.Create(pathToZip))
                                         {
                                             int size = 2048;
