@@ -268,7 +268,7 @@ namespace JalnoVik
                         }
                         ts.Complete();
                     }
-                    catch (TransactionException ex)
+                    catch (Exception ex)
                     {
                         WriteLog(ex);
                         System.Transactions.Transaction.Current.Rollback();

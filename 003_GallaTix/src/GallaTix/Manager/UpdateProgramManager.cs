@@ -167,7 +167,7 @@ namespace GallaTix.Manager
 
                             transactionScope.Complete();
                         }
-                        catch (TransactionException ex)
+                        catch (Exception ex)
                         {
                             Utils.WriteLog("", ex);
                             Transaction.Current.Rollback();
