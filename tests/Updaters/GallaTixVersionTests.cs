@@ -13,7 +13,8 @@ namespace Tests.Updaters
     /// <summary>
     /// GallaTix's start (U2) up to its upgrade decision, as App and UpdateProgramManager run it: the local version
     /// from the install folder's System.ini, then the version check against the version XML that the server stand-in
-    /// serves. The window, the download and the unzip (Windows paths) are followed through the code.
+    /// serves; and the unzip of an update archive into a folder. The window and the download (Windows paths) are
+    /// followed through the code.
     /// </summary>
     [Collection("Server")]
     public class GallaTixVersionTests
@@ -45,8 +46,15 @@ namespace Tests.Updaters
                 output.Write(data, 0, data.Length);
             }
 
+            // UnZip first looks for the running programs by name; under Mono a process that ends during that look makes
+            // it fail (the name of an ended process can't be read), so such a false start is tried again.
             MethodInfo unZip = typeof(UpdateProgramManager).GetMethod("UnZip", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.True((bool)unZip.Invoke(new UpdateProgramManager(), new object[] { zip, folder }));
+            bool unzipped = false;
+            for (int i = 0; i < 5 && !unzipped; i++)
+            {
+                unzipped = (bool)unZip.Invoke(new UpdateProgramManager(), new object[] { zip, folder });
+            }
+            Assert.True(unzipped);
             Assert.Equal("x86", File.ReadAllText(Path.Combine(folder, "x86", "SQLite.Interop.dll")));
         }
 
