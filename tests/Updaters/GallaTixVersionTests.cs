@@ -56,6 +56,8 @@ namespace Tests.Updaters
             }
             Assert.True(unzipped);
             Assert.Equal("x86", File.ReadAllText(Path.Combine(folder, "x86", "SQLite.Interop.dll")));
+            Directory.Delete(folder, true);
+            File.Delete(zip);
         }
 
         private ResponseVersion CheckVersion(string localVersion)
