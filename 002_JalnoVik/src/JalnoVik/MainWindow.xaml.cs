@@ -340,6 +340,7 @@ namespace JalnoVik
                         catch (Exception ex)
                         {
                             File.AppendAllText(fullPath, string.Format("{0},{1}", "关闭程序异常失败，版本号：" + AppData.ServerVersion + "," + ex.Message + ex.StackTrace, Environment.NewLine), Encoding.UTF8);
+                            return false;
                         }
                        
                         isSuccess = true;

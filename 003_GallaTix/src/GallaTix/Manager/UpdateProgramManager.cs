@@ -192,6 +192,7 @@ namespace GallaTix.Manager
                 else
                 {
                     success = false;
+                    StartInvoiceExtractionService();
                 }
 
             return success;
@@ -235,6 +236,7 @@ namespace GallaTix.Manager
                             catch (Exception ex)
                             {
                                 Utils.WriteLog("升级失败，版本号：" + processes[i].ProcessName + ",", ex);
+                                return false;
                             }
 
                             isSuccess = true;
