@@ -172,8 +172,11 @@ namespace JalnoVik
                             if (proBar != null)
                                 proBar.Value = (int)startIndex;
                             size = ReadStream.Read(btArray, 0, btArray.Length);
-                            tmpProgress = (int)((float)startIndex / (float)length * 100);
-                            txtProgress.Text = DOWNLOAD_MSG_TAG + tmpProgress.ToString() + "%)";
+                            if (length > 0)
+                            {
+                                tmpProgress = (int)((float)startIndex / (float)length * 100);
+                                txtProgress.Text = DOWNLOAD_MSG_TAG + tmpProgress.ToString() + "%)";
+                            }
                             System.Windows.Forms.Application.DoEvents();
                         }
                     }
