@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Text;
 using DalmeVel.Services;
 using DalmeVel.Services.Models;
+using GallaTix.Manager;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace Tests.Updaters
@@ -9,7 +13,8 @@ namespace Tests.Updaters
     /// <summary>
     /// GallaTix's start (U2) up to its upgrade decision, as App and UpdateProgramManager run it: the local version
     /// from the install folder's System.ini, then the version check against the version XML that the server stand-in
-    /// serves. The window, the download and the unzip (Windows paths) are followed through the code.
+    /// serves; and the unzip of an update archive into a folder. The window and the download (Windows paths) are
+    /// followed through the code.
     /// </summary>
     [Collection("Server")]
     public class GallaTixVersionTests
@@ -27,6 +32,32 @@ namespace Tests.Updaters
             Assert.True(CheckVersion("1.0.0").NeedUpgrade);
             Assert.Equal("1.0.1", GallaTix.AppData.ServerVersion);
             Assert.Equal("http://127.0.0.1:" + server.Port + "/download/FtspWindowsClient_Init_Installer.zip", GallaTix.AppData.ServerUpgradeFileUrl);
+        }
+
+        [Fact]
+        public void UnZipWritesFilesOfSubfoldersThatHaveNoFolderEntry()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string zip = folder + ".zip";
+            using (var output = new ZipOutputStream(File.Create(zip)))
+            {
+                byte[] data = Encoding.UTF8.GetBytes("x86");
+                output.PutNextEntry(new ZipEntry("x86/SQLite.Interop.dll"));
+                output.Write(data, 0, data.Length);
+            }
+
+            // UnZip first looks for the running programs by name; under Mono a process that ends during that look makes
+            // it fail (the name of an ended process can't be read), so such a false start is tried again.
+            MethodInfo unZip = typeof(UpdateProgramManager).GetMethod("UnZip", BindingFlags.NonPublic | BindingFlags.Instance);
+            bool unzipped = false;
+            for (int i = 0; i < 5 && !unzipped; i++)
+            {
+                unzipped = (bool)unZip.Invoke(new UpdateProgramManager(), new object[] { zip, folder });
+            }
+            Assert.True(unzipped);
+            Assert.Equal("x86", File.ReadAllText(Path.Combine(folder, "x86", "SQLite.Interop.dll")));
+            Directory.Delete(folder, true);
+            File.Delete(zip);
         }
 
         private ResponseVersion CheckVersion(string localVersion)

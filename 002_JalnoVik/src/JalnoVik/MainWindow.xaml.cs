@@ -172,8 +172,11 @@ namespace JalnoVik
                             if (proBar != null)
                                 proBar.Value = (int)startIndex;
                             size = ReadStream.Read(btArray, 0, btArray.Length);
-                            tmpProgress = (int)((float)startIndex / (float)length * 100);
-                            txtProgress.Text = DOWNLOAD_MSG_TAG + tmpProgress.ToString() + "%)";
+                            if (length > 0)
+                            {
+                                tmpProgress = (int)((float)startIndex / (float)length * 100);
+                                txtProgress.Text = DOWNLOAD_MSG_TAG + tmpProgress.ToString() + "%)";
+                            }
                             System.Windows.Forms.Application.DoEvents();
                         }
                     }
@@ -234,6 +237,7 @@ namespace JalnoVik
                                         }
                                         else
                                         {
+                                            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                                             using (FileStream streamWriter = File.Create(fileName))
                                             {
                                                 int size = 2048;
@@ -267,7 +271,7 @@ namespace JalnoVik
                         }
                         ts.Complete();
                     }
-                    catch (TransactionException ex)
+                    catch (Exception ex)
                     {
                         WriteLog(ex);
                         System.Transactions.Transaction.Current.Rollback();
@@ -339,6 +343,7 @@ namespace JalnoVik
                         catch (Exception ex)
                         {
                             File.AppendAllText(fullPath, string.Format("{0},{1}", "关闭程序异常失败，版本号：" + AppData.ServerVersion + "," + ex.Message + ex.StackTrace, Environment.NewLine), Encoding.UTF8);
+                            return false;
                         }
                        
                         isSuccess = true;

@@ -143,6 +143,7 @@ namespace GallaTix.Manager
                                             Directory.CreateDirectory(pathToZip);
                                             continue;
                                         }
+                                        Directory.CreateDirectory(Path.GetDirectoryName(pathToZip));
                                         using (FileStream fileWriter = File.Create(pathToZip))
                                         {
                                             int size = 2048;
@@ -166,7 +167,7 @@ namespace GallaTix.Manager
 
                             transactionScope.Complete();
                         }
-                        catch (TransactionException ex)
+                        catch (Exception ex)
                         {
                             Utils.WriteLog("", ex);
                             Transaction.Current.Rollback();
@@ -191,6 +192,7 @@ namespace GallaTix.Manager
                 else
                 {
                     success = false;
+                    StartInvoiceExtractionService();
                 }
 
             return success;
@@ -200,9 +202,9 @@ namespace GallaTix.Manager
         private static bool IsInsideFolder(string folder, string path)
         {
             string root = Path.GetFullPath(folder);
-            if (!root.EndsWith("\\"))
+            if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                root += "\\";
+                root += Path.DirectorySeparatorChar;
             }
             string fullPath = Path.GetFullPath(path);
             return fullPath.StartsWith(root, StringComparison.OrdinalIgnoreCase);
@@ -234,6 +236,7 @@ namespace GallaTix.Manager
                             catch (Exception ex)
                             {
                                 Utils.WriteLog("升级失败，版本号：" + processes[i].ProcessName + ",", ex);
+                                return false;
                             }
 
                             isSuccess = true;
