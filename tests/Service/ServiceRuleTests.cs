@@ -93,9 +93,33 @@ namespace Tests.Service
             Assert.Empty(Stored("sap/fpxx/xxfp/importFpXxFromKhd", "fpxxVOList", "fpHm", "80000001"));
 
             LogIn();
-            new UploadService().UploadInvoice();
+            var service = new UploadService();
+            service.UploadInvoice();
             Assert.Equal("0", status());
             Assert.Single(Stored("sap/fpxx/xxfp/importFpXxFromKhd", "fpxxVOList", "fpHm", "80000001"));
+
+            // A second batch of the same service flags only its own invoices.
+            invoices.Create(new InvoiceInfo { Id = Guid.NewGuid().ToString(), fpdm = "3100", fphm = "80000002", fplx = "2", kprq = DateTime.Today.ToString("yyyy-MM-dd"), zfbz = "0", status = "-1", invoiceList = new List<InvoiceDetailInfo>() }, false);
+            AppData.Token = "expired";
+            service.UploadInvoice();
+            Assert.Equal(new[] { "0", "-1" }, StoredInvoices().Select(i => i.status));
+        }
+
+        [Fact]
+        public void AnOverwritingSaveReplacesOnlyTheInvoiceWithTheSameNumber()
+        {
+            IInvoiceStorage invoices = DALSQLiteFactory.Instance.CreateInvoiceStorageInstance();
+            Func<string, string, InvoiceInfo> invoice = (fphm, spmc) =>
+            {
+                string id = Guid.NewGuid().ToString();
+                return new InvoiceInfo { Id = id, fpdm = "5000", fphm = fphm, fplx = "2", kprq = "2026-01-05", zfbz = "0", status = "-1", invoiceList = new List<InvoiceDetailInfo> { new InvoiceDetailInfo { id = Guid.NewGuid().ToString(), invoiceId = id, spmc = spmc } } };
+            };
+            invoices.Create(invoice("00010123", "甲"), false);
+            invoices.Create(invoice("00000123", "乙"), false);
+
+            Assert.True(invoices.Create(invoice("00000123", "丙"), true));
+
+            Assert.Equal(new[] { "00000123:丙", "00010123:甲" }, StoredInvoices().Select(i => i.fphm + ":" + i.invoiceList.Single().spmc));
         }
 
         [Fact]
@@ -132,6 +156,7 @@ namespace Tests.Service
             {
                 receipt("r.jpg", "0", 5), receipt("done.jpg", "1", 4), receipt("now.jpg", "2", 0), receipt("stuck.jpg", "2", 3), receipt("failed.jpg", "3", 2)
             });
+            Assert.True(new global::Common.InsertPjsb(new List<PjsbInfo> { receipt("new.jpg", "1", 1) }).insertResult);
 
             List<PjsbInfo> taken = storage.GetUploadPjsbs();
             Assert.Equal(new[] { "r.jpg", "stuck.jpg", "failed.jpg" }, taken.Select(p => p.smjbh));

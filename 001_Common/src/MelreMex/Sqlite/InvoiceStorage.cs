@@ -142,14 +142,14 @@ namespace MelreMex.Sqlite
                     if (isOverwriteLocalData)
                     {
                         //isOverwriteLocalData==true表示，如果本地数据库和发票主数据表存在相同发票，则删除本地数据库中发票和发票明细数据，再重新插入发票数据
-                        //fphm like @fphm条件是因为防止发票号码为前面有f的情况
+                        //ltrim(fphm,'f0')=@fphm条件是因为防止发票号码为前面有f或0的情况
                         cmd.Parameters.Clear();
                         // Details are deleted before their invoice because the subquery finds them
                         // through the invoices rows.
-                        cmd.CommandText = @"delete from invoice_details where invoice_id in(select id from invoices where fphm like @fphm and fpdm = @fpdm);
-                                                delete from invoices where fphm like @fphm and fpdm = @fpdm;";
+                        cmd.CommandText = @"delete from invoice_details where invoice_id in(select id from invoices where ltrim(fphm,'f0') = @fphm and fpdm = @fpdm);
+                                                delete from invoices where ltrim(fphm,'f0') = @fphm and fpdm = @fpdm;";
                         SQLiteParameter[] ps ={
-                                                  new SQLiteParameter("@fphm","%"+Convert.ToInt32(invoice.fphm)+""??""),
+                                                  new SQLiteParameter("@fphm",Convert.ToInt32(invoice.fphm)+""??""),
                                                   new SQLiteParameter("@fpdm",invoice.fpdm)
                                               };
                         cmd.Parameters.AddRange(ps);
@@ -193,9 +193,9 @@ namespace MelreMex.Sqlite
                                                        };
 
                     cmd.CommandText = invoiceSql;
-                    // On the overwrite path these parameters are added after the delete's
-                    // parameters and are not cleared first; @fphm and @fpdm then appear twice in
-                    // the collection.
+                    // On the overwrite path the delete's parameters are cleared first, so @fphm and
+                    // @fpdm bind this invoice's values.
+                    cmd.Parameters.Clear();
                     cmd.Parameters.AddRange(invoiceParameters);
                     // Details are written only when the invoice row was actually inserted, so a
                     // duplicate never gains a second set of line items.

@@ -32,9 +32,8 @@ namespace MelreMex.Sqlite
                 {
                     try
                     {
-                        // The same command object is reused for every item, and AddRange appends
-                        // to its existing parameters. Later items therefore carry the earlier
-                        // items' parameters too, and which ones bind depends on the provider.
+                        // The same command object is reused for every item, so the previous item's
+                        // parameters are cleared before the new ones are added.
                         SQLiteCommand cmd = new SQLiteCommand(conn);
                         foreach(SoftwarePathInfo item in paths)
                         {
@@ -53,6 +52,7 @@ namespace MelreMex.Sqlite
                                         new SQLiteParameter("nsrxz",item.nsrxz)
                                     };
                             cmd.CommandText = insertCmd;
+                            cmd.Parameters.Clear();
                             cmd.Parameters.AddRange(paras);
                             cmd.ExecuteNonQuery();
                         }                       
