@@ -21,9 +21,8 @@ namespace MelreMex.NetworkService
     public class UploadService : IHttpClientDelegate
     {
         /// <summary>
-        /// Filled by ConverterInvoiceRequest and read by both callbacks to flag rows. It is never
-        /// cleared here, so a second UploadInvoice on the same instance also re-flags the keys of
-        /// the earlier batch.
+        /// Filled by ConverterInvoiceRequest for the current batch (it is cleared there first) and
+        /// read by both callbacks to flag rows.
         /// </summary>
         List<InvoiceKey> invoiceKeys = new List<InvoiceKey>();
         /// <summary>
@@ -167,7 +166,7 @@ namespace MelreMex.NetworkService
                     // attachment fails.
                     pjsbInfo.sczt = "1";
                     pjsbInfo.imagepath = pjsbInfo.imagepath;
-                    pjsbInfo.uploaddate = DateTime.Now.ToLongTimeString();
+                    pjsbInfo.uploaddate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
                     // Update must report exactly one changed row for the status change to count as
                     // done.
@@ -269,7 +268,7 @@ namespace MelreMex.NetworkService
                     SafeNativeMethods.INIWriteValue(AppDomain.CurrentDomain.BaseDirectory + "\\" + "System.ini",
                         "OnlineNsrsbhs", "nsrsbhs", nsrsbhs);
                 }
-                else if (!nsrsbhs.Contains(path.sh))
+                else if (!nsrsbhs.Split('|').Contains(path.sh))
                 {
                     nsrsbhs = nsrsbhs + "|" + path.sh;
                     SafeNativeMethods.INIWriteValue(AppDomain.CurrentDomain.BaseDirectory + "\\" + "System.ini",
@@ -427,6 +426,7 @@ namespace MelreMex.NetworkService
         {
             // Converts each local invoice to the request shape and records its key in invoiceKeys.
             // An invoice skipped here gets no key and no upload flag.
+            invoiceKeys.Clear();
             var lstInvoice = new List<InvoiceRequest>();
             foreach (var i in invoices)
             {
