@@ -234,6 +234,7 @@ namespace Tests.Service
             Assert.Equal(new[] { "d.jpg", "a.jpg", "c.jpg", "b.jpg" }, receipts.GetAllIPjsbs(new PjsbInfo(), 0, 0).Select(p => p.smjbh));
             Assert.Equal(new[] { "c.jpg", "b.jpg" }, receipts.GetAllIPjsbs(new PjsbInfo { sczt = "1" }, 0, 0).Select(p => p.smjbh));
             Assert.Equal(new[] { "a.jpg", "c.jpg" }, receipts.GetAllIPjsbs(new PjsbInfo(), 1, 2).Select(p => p.smjbh));
+            Assert.Equal(new[] { "d.jpg", "a.jpg" }, receipts.GetAllIPjsbs(new PjsbInfo(), 0, 2).Select(p => p.smjbh));
             Assert.Equal(new[] { "a.jpg", "b.jpg" }, receipts.GetAllIPjsbs(new PjsbInfo { smdate = "2026-03-01 00:00:00,2026-03-31 00:00:00" }, 0, 0).Select(p => p.smjbh).OrderBy(n => n));
             UploadStatus all = receipts.GetUploadAndUnuploadCount(new PjsbInfo());
             Assert.Equal(new[] { 1, 2, 0, 1 }, new[] { all.Pending, all.Success, all.Ongoing, all.Failed });

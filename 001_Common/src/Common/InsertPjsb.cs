@@ -11,7 +11,7 @@ namespace Common
     public class InsertPjsb
     {
         /// <summary>
-        /// Never set to true in this class; it stays false whatever the insert returns.
+        /// True when the insert stored at least one row.
         /// </summary>
         public bool insertResult;
 
@@ -30,6 +30,7 @@ namespace Common
             if (pjsbInfos.Count > 0)
             {
                 var count = DALSQLiteFactory.Instance.CreatePJSBStorage().CreateByList(pjsbInfos);
+                insertResult = count > 0;
                 // Only a positive inserted count gets logged.
                 if (count > 0)
                 {

@@ -45,9 +45,8 @@ namespace MelreMex.Sqlite
             int result = 0;
             foreach (PjsbInfo item in pjsbInfos)
             {
-                // A -1 from a failed insert is added in as well, so the total can undercount and
-                // does not by itself show which items failed.
-                result += Create(item);
+                // Only inserted rows are counted; a -1 from a failed insert is not subtracted.
+                result += Math.Max(Create(item), 0);
             }
             return result;
         }
@@ -131,10 +130,10 @@ namespace MelreMex.Sqlite
                             (case when @createdate='' then 1=1 else datetime(createdate, '+10 minute')<= datetime(@createdate) end) and 
                             (case when @uploaddate='' then 1=1 else uploaddate=@uploaddate end) order by scztorder,smdate desc";
                             
-            // Paging applies only when both values are positive. rownum is the offset and pagenum
-            // the page size; rownum 20 with pagenum 10 returns rows 21-30. Note that rownum 0
-            // therefore disables paging altogether.
-            if (rownum > 0 && pagenum > 0)
+            // Paging applies when pagenum is positive and rownum not negative. rownum is the offset
+            // and pagenum the page size; rownum 20 with pagenum 10 returns rows 21-30, and rownum 0
+            // the first page.
+            if (rownum >= 0 && pagenum > 0)
             {
                 getCmd += " limit @pagenum offset @rownum;";
             }
