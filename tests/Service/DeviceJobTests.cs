@@ -144,6 +144,12 @@ namespace Tests.Service
             Assert.Equal(new[] { "83000001", "83000002" }, StoredInvoices().Select(i => i.fphm));
         }
 
+        [Fact]
+        public void AHubTableQueryThatFailsThrows()
+        {
+            Assert.Throws<MySqlException>(() => MySQLHelper.ExecuteQuery("select devid from usbkeytb where nsrsbh=@qysh;", new[] { new MySqlParameter("qysh", "x") }));
+        }
+
         /// <summary>
         /// A device description in Folder (the format of stubs/native/device.h), attached after those attached before:
         /// DEVICE_FILE lists them joined by ':'.

@@ -44,10 +44,11 @@ namespace Common.MySQL
                     }
                     catch (MySqlException)
                     {
-                        // A MySqlException is not rethrown: the table is disposed, the transaction
-                        // rolled back, and the table still returned.
+                        // The table is disposed, the transaction rolled back, and the
+                        // MySqlException rethrown to the caller, as when the connection fails.
                         data.Dispose();
                         tran.Rollback();
+                        throw;
                     }
                 }
             }

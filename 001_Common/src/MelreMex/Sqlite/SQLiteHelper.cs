@@ -153,9 +153,9 @@ namespace MelreMex.Sqlite
                 {
                     SqliteConn.GetInstance().ReleaseConn();
                 }
-                else
+                else if (conn != null)
                 {
-                    // If CreateConn returned null, this line throws NullReferenceException.
+                    // CreateConn returns null when it fails; there is nothing to close then.
                     conn.Close();
                     conn.Dispose();
                     conn = null;
@@ -219,7 +219,7 @@ namespace MelreMex.Sqlite
                 {
                     SqliteConn.GetInstance().ReleaseConn();
                 }
-                else
+                else if (conn != null)
                 {
                     conn.Close();
                     conn.Dispose();
