@@ -52,10 +52,14 @@ namespace Common
         private string productName = "（示例财税助手）";
 
         /// <summary>
-        /// The explicit interface property has its own storage. A value set through ISystemInfo is
-        /// not seen by the public RunEnvironment, and the reverse also holds.
+        /// The interface reads and writes the public RunEnvironment: its TEST (测试环境) is Testing,
+        /// every other environment PROD.
         /// </summary>
-        DalmeVel.Utilities.RunEnvironment ISystemInfo.RunEnvironment { get; set; }
+        DalmeVel.Utilities.RunEnvironment ISystemInfo.RunEnvironment
+        {
+            get => RunEnvironment == RunEnvironment.TEST ? DalmeVel.Utilities.RunEnvironment.Testing : DalmeVel.Utilities.RunEnvironment.PROD;
+            set => RunEnvironment = value == DalmeVel.Utilities.RunEnvironment.Testing ? RunEnvironment.TEST : RunEnvironment.PROD;
+        }
 
         /// <summary>
         /// 运行环境
