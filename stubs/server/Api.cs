@@ -88,7 +88,7 @@ namespace ServerStub
                 {
                     // The signed-in user: roles, user info, agency info, password.
                     case "sdp/yhxx/yhgl/getuserrole":
-                        return Ok(user["roles"]);
+                        return user.ContainsKey("roles") ? Ok(user["roles"]) : Reply(false, "00020000002", null, null);
                     case "sdp/stxx/jcxx/getsystemtime":
                         var date = Text(seed, "systemDate");
                         return Ok(new Dict { { "date", string.IsNullOrEmpty(date) ? DateTime.Now.ToString("yyyyMMddHHmmss") : date } });

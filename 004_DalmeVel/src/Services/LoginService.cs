@@ -104,6 +104,12 @@ namespace DalmeVel.Services
         /// </summary>
         private bool isRememberPassword;
 
+        /// <summary>
+        /// 登录时订阅的获取用户信息、获取机构信息的处理，再次登录时先取消上一次的，不重复执行
+        /// </summary>
+        private EventHandler<ServiceEventArgs<UserInfoResponse.UserInfo>> loginUserInfoHandler;
+        private EventHandler<ServiceEventArgs<ZjjgInfoResponse>> loginZjjgHandler;
+
         #endregion
 
         #region 事件
@@ -204,7 +210,7 @@ namespace DalmeVel.Services
                             DALSQLiteFactory.Instance.CreateUserStorageInstance().Create(tempUser);
                         }
 
-                        if (user != null)
+                        if (user != null && loginResponse.success)
                         {
                             if (isRememberPassword)
                             {
@@ -338,7 +344,8 @@ namespace DalmeVel.Services
 
                         if (loginFiscalResponse.success)
                         {
-                            GetUseInfoCompleted += (sender, e) => {
+                            GetUseInfoCompleted -= loginUserInfoHandler;
+                            loginUserInfoHandler = (sender, e) => {
                                 AppData.UserFullName = e.Result?.userName;
                                 AppData.MobilePhone = e.Result?.mobilePhone;
 
@@ -374,6 +381,7 @@ namespace DalmeVel.Services
                                 inserLogRecord.InsertNetworkRecordRequest();
                                 DALSQLiteFactory.Instance.CreateLogRecordStorageInstance().DeleteLogRecord();
                             };
+                            GetUseInfoCompleted += loginUserInfoHandler;
 
                             GetUserInfoAsync(loginFiscalResponse.data.mtNo);
                         }
@@ -403,7 +411,7 @@ namespace DalmeVel.Services
 
                     #region  专用于获取角色的 官网所用的增加方法
                     var getUserRoleResponse = JsonSerializer.Deserialize<UserRolesResponse>(receivedData);
-                    if (getUserRoleResponse != null)
+                    if (getUserRoleResponse != null && getUserRoleResponse.data != null)
                     { 
                         #region 判断该用户是否有导入数据的权限
                         //增加企业主权限登录提醒
@@ -436,7 +444,8 @@ namespace DalmeVel.Services
 
                             //初创企业获取客户名称
 
-                            GetZjjgxxByIdCompleted += (sender, e) =>
+                            GetZjjgxxByIdCompleted -= loginZjjgHandler;
+                            loginZjjgHandler = (sender, e) =>
                             {
                                 AppData.ZjjgInfo = e.Result?.data;
                                 string hzxz = e.Result?.data?.hzxz ?? string.Empty;
@@ -507,6 +516,7 @@ namespace DalmeVel.Services
                                     LoginCompleted(this, new ServiceEventArgs<string>(errorInfo));
                                 }
                             };
+                            GetZjjgxxByIdCompleted += loginZjjgHandler;
 
                             GetZjjgxxByIdAsync(AppData.UserID);
 
@@ -534,13 +544,14 @@ namespace DalmeVel.Services
                     else
                     {
                         Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_GET_USER_RULE_TAG + receivedData);
+                        FailureResponse(getUserRoleResponse, tagId);
                     }
                     #endregion
                     break;
 
                 case GET_SYSTETIME_TAG:
                     var serverDateResponse = JsonSerializer.Deserialize<ServerDateResponse>(receivedData);
-                    if (GetDateCompleted != null && serverDateResponse != null)
+                    if (GetDateCompleted != null && serverDateResponse != null && serverDateResponse.data != null)
                     {
                         if (!string.IsNullOrEmpty(serverDateResponse.data.date))
                         {
@@ -562,7 +573,7 @@ namespace DalmeVel.Services
 
                 case GET_USER_NAME_TAG:
                     var userInfoResponse = JsonSerializer.Deserialize<UserInfoResponse>(receivedData);
-                    if (GetUserNameCompleted != null && userInfoResponse != null)
+                    if (GetUserNameCompleted != null && userInfoResponse != null && userInfoResponse.data != null)
                     {
                         GetUserNameCompleted(this, new ServiceEventArgs<string>(userInfoResponse.data.userName));
                         AppData.CustomerName = userInfoResponse.data.userName;
@@ -602,7 +613,7 @@ namespace DalmeVel.Services
 
                 case GET_ZJJGXX_BYID_TAG:
                     var zjjgInfoResponse = JsonSerializer.Deserialize<ZjjgInfoResponse>(receivedData);
-                    if (GetZjjgxxByIdCompleted != null && GetZjjgxxByIdCompleted != null)
+                    if (GetZjjgxxByIdCompleted != null && zjjgInfoResponse != null)
                     {
                         GetZjjgxxByIdCompleted(this, new ServiceEventArgs<ZjjgInfoResponse>(zjjgInfoResponse));
                     }
