@@ -86,6 +86,23 @@ namespace Tests.DalmeVel
         }
 
         [Fact]
+        public void TaxExemptPurchaseInvoicesKeepTheirLineInBothImports()
+        {
+            SyncLocalCustomers();
+            var initialization = new InitializationService();
+            Result<CheckOutResponse>(h => initialization.CheckOutCompeleted += h, () => initialization.Checkout("zt001", "1", TaxDate));
+
+            // no tax and no rate to convert; the closed period keeps the server from storing them
+            var service = new JxfpService();
+            var invoice = new Jxfp { rzZt = "0", rzQj = TaxDate, fpDate = "2026-11-04 09:00:00", jeHj = "300", seHj = "", sl = "免税" };
+            Assert.Equal("已结账", Result<string>(h => service.ImportCompleted += h, () => service.ImportAsync("kh001", "91500000MA5U000001", new List<Jxfp> { invoice })));
+            Assert.Equal(new[] { "300", "一般货物及劳务" }, new[] { invoice.mxList.Single().je, invoice.mxList.Single().name });
+            invoice = new Jxfp { rzZt = "0", rzQj = TaxDate, fpDate = "2026-11-04 09:00:00", jeHj = "300", seHj = "", sl = "免税" };
+            Assert.Equal("已结账", Result<string>(h => service.ImportCompleted += h, () => service.ImportAsync("kh001", "91500000MA5U000001", new List<Jxfp> { invoice }, "2")));
+            Assert.Equal(new[] { "300", "应税服务" }, new[] { invoice.mxList.Single().je, invoice.mxList.Single().name });
+        }
+
+        [Fact]
         public void OpeningBalancesAreImportedAndTheCustomerMarkedSynced()
         {
             SyncLocalCustomers();

@@ -327,6 +327,11 @@ namespace DalmeVel.Services
                     }
                     catch (Exception ex)
                     {
+                        // A failed conversion comes before the list is made in the try block.
+                        if (jxfps[i].mxList == null)
+                        {
+                            jxfps[i].mxList = new List<MxList>();
+                        }
                         jxfps[i].mxList.Add(mxList);
                         Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + @",ImportAsync," + ex.Message);
                     }
@@ -413,6 +418,11 @@ namespace DalmeVel.Services
                     }
                     catch (Exception ex)
                     {
+                        // A failed conversion comes before the list is made in the try block.
+                        if (jxfps[i].mxList == null)
+                        {
+                            jxfps[i].mxList = new List<MxList>();
+                        }
                         jxfps[i].mxList.Add(mxList);
                         Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + @",ImportAsync," + ex.Message);
                     }
