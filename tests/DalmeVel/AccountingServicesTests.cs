@@ -118,6 +118,25 @@ namespace Tests.DalmeVel
         }
 
         [Fact]
+        public void OpeningBalancesWithoutARowNumberAndAnImportAnsweredWithoutAMessage()
+        {
+            SyncLocalCustomers();
+            var service = new QcyeService();
+            var balances = new List<Qcye> { new Balance { swlbId = "lb3", je = "20", hc = "2" }, new Balance { swlbId = "lb3", je = "5", hc = "" } };
+            Assert.True(Result<bool>(h => service.ImportCompleted += h, () => service.ImportAsync("kh002", balances)));
+            List<Swlbye> rows = Result<List<Swlbye>>(h => service.GetSbcsyeswLbYeCompleted += h, () => service.GetSbcsyeswLbYeAsync("kh002", "lb3"));
+            Assert.Equal(new[] { ":5.00", "2:20.00" }, rows.Select(r => r.hc + ":" + r.je));
+
+            // the reply to ImportAsync's request, a success without a message, as the HTTP layer hands it over
+            bool? imported = null;
+            service = new QcyeService();
+            service.ImportCompleted += (s, e) => imported = e.Result;
+            service.ReceiveResponse("{\"success\":true,\"message\":\"\",\"errCode\":null,\"data\":null}", "ImportAsync", new List<string> { "kh001" });
+            Assert.True(imported);
+            Assert.Equal("已同步", storage.GetCustomerByID("kh001").QcyeState);
+        }
+
+        [Fact]
         public void DeclarationsAreListedDownloadedAndTheirResultUploaded()
         {
             var service = new SbManageService();

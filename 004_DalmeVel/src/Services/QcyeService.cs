@@ -93,9 +93,9 @@ namespace DalmeVel.Services
             {
                 Logger.WriteLog(LogLevel.Info, LOG_FORMAT_TAG + LOG_IMPORT_ASYNC_CSYE_TAG + receivedData);
                 var res = JsonSerializer.Deserialize<JxfpResponse>(receivedData);
-                // Success needs a non-empty message and a subscriber; otherwise the response is
-                // treated as a failure, even one whose success flag is true.
-                if (res != null && !String.IsNullOrEmpty(res.message) && this.ImportCompleted != null)
+                // An answer needs success or a non-empty message, and a subscriber; otherwise the
+                // response is treated as a failure.
+                if (res != null && (res.success || !String.IsNullOrEmpty(res.message)) && this.ImportCompleted != null)
                 {
                     // paramId carries the customer ID passed by ImportAsync; without it neither
                     // the local state nor ImportCompleted is updated.
@@ -198,11 +198,14 @@ namespace DalmeVel.Services
                     }
 
                     List<Swlbye> swlbyes = res.data;
-                    // Orders rows by numeric hc ascending; a non-numeric hc throws inside the
-                    // sort, which is not caught here.
+                    // Orders rows by numeric hc ascending; a null row or an empty or non-numeric
+                    // hc counts as 0, as a null hc does.
                     swlbyes.Sort(delegate(Swlbye x, Swlbye y)
                     {
-                        return Convert.ToInt32(x.hc) - Convert.ToInt32(y.hc);
+                        int hcX, hcY;
+                        int.TryParse(x == null ? null : x.hc, out hcX);
+                        int.TryParse(y == null ? null : y.hc, out hcY);
+                        return hcX - hcY;
                     });
                     this.GetSbcsyeswLbYeCompleted(this, new ServiceEventArgs<List<Swlbye>>(swlbyes));
                 }
