@@ -54,6 +54,22 @@ namespace Tests.DalmeVel
         }
 
         [Fact]
+        public void ASalesInvoiceWithAnEmptyDetailEntryIsListed()
+        {
+            var invoice = new { xfSbh = "91500000MA5U000001", ssQj = TaxDate, fpHm = "00012346", fpDate = "2026-11-06 10:20:00", jeHj = "100", seHj = "13", mxList = new object[] { new { je = "100", se = "13", num = "2", sl = "0.13" }, null } };
+            using (var client = new WebClient())
+            {
+                client.Headers["token"] = AppData.Token;
+                client.UploadValues(server.BaseUrl + "sap/fpxx/xxfp/importFpXxFromKhd", new NameValueCollection { { "fpxxVOList", new[] { invoice }.Serialize() } });
+            }
+
+            var service = new XxfpService();
+            Xxfp listed = Result<List<Xxfp>>(h => service.SearchCompleted += h, () => service.SearchAsync("kh001")).Single();
+            Assert.Equal(new[] { "50", "113", "13%" }, new[] { listed.mxList[0].dj, listed.mxList[0].jshj, listed.mxList[0].sl });
+            Assert.Null(listed.mxList[1]);
+        }
+
+        [Fact]
         public void PurchaseInvoicesAreImportedSearchedAndQueried()
         {
             SyncLocalCustomers();

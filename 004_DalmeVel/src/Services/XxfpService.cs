@@ -183,11 +183,10 @@ namespace DalmeVel.Services
                                         info.mxList[i].sl = "0%";
                                         Logger.WriteLog(LogLevel.Error, LOG_FORMAT_TAG + ",ReceiveResponse," + ex.Message);
                                     }
-                                }
 
-                                // Runs even for null lines, so a null entry in mxList throws here.
-                                info.mxList[i].se = DataConvertHelper.ConvertToDouble(info.mxList[i].se);
-                                info.mxList[i].je = DataConvertHelper.ConvertToDouble(info.mxList[i].je);
+                                    info.mxList[i].se = DataConvertHelper.ConvertToDouble(info.mxList[i].se);
+                                    info.mxList[i].je = DataConvertHelper.ConvertToDouble(info.mxList[i].je);
+                                }
                             }
                         }
                     }
