@@ -35,6 +35,24 @@ namespace Tests.DalmeVel
             Assert.Equal("修复登录;新增同步;优化", AppData.VersionContent);
         }
 
+        [Theory]
+        [InlineData("1.9.0", "1.9.0", "1.10.0", false, false)]
+        [InlineData("2.0.0", "1.10.0", "1.9.0", true, true)]
+        public void VersionsWithATwoDigitSegmentCompareAsNumbers(string server, string api, string local, bool upgrade, bool forcibly)
+        {
+            File.WriteAllText(Path.Combine(this.server.UpdateFolder, "FtspWindowsClient_Init_Installer.xml"),
+                "<ResponseVersion><version>v" + server + "</version><content>修复登录</content><apiversion>v" + api + "</apiversion><Forcibly>0</Forcibly></ResponseVersion>");
+            AppData.LocalVersion = local;
+            AppData.IsForcibly = false;
+            var service = new VersionService();
+            ResponseVersion version = null;
+            service.GetVersionCompleted += (s, e) => version = e.Result;
+            service.GetVersionAsync();
+
+            Assert.Equal(upgrade, ServerFixture.WaitFor(() => version).NeedUpgrade);
+            Assert.Equal(forcibly, AppData.IsForcibly);
+        }
+
         [Fact]
         public void LogRecordIsUploadedWithTheDevice()
         {
@@ -68,6 +86,7 @@ namespace Tests.DalmeVel
             service.AsyncGetTbIpInfosByJsonCompleted += (s, e) => json = e.Result;
             service.AsyncGetTbIpInfos();
             Assert.Contains("重庆市", ServerFixture.WaitFor(() => json));
+
         }
     }
 }

@@ -85,9 +85,8 @@ namespace DalmeVel.Services
                         // GetVersionCompleted is not raised.
                         if (!string.IsNullOrEmpty(AppData.ServerVersion) && !string.IsNullOrEmpty(AppData.LocalVersion))
                         {
-                            // Ordinal string comparison, not numeric: "1.10" sorts before "1.9",
-                            // so version segments need equal width for this to be right.
-                            responseVersion.NeedUpgrade = AppData.ServerVersion.CompareTo(AppData.LocalVersion) > 0;
+                            // Compared segment by segment as numbers: "1.10" is above "1.9".
+                            responseVersion.NeedUpgrade = CompareVersion(AppData.ServerVersion, AppData.LocalVersion) > 0;
                             // Full-width full stops and semicolons become ";" so the release notes
                             // can be split on a single separator.
                             responseVersion.content = responseVersion.content.Replace("。", ";").Replace("；", ";");
@@ -101,7 +100,7 @@ namespace DalmeVel.Services
                                 // it.
                                 if (responseVersion.Forcibly == "0")
                                 {
-                                    if (responseVersion.apiversion.Replace("v", string.Empty).CompareTo(AppData.LocalVersion) > 0)
+                                    if (CompareVersion(responseVersion.apiversion.Replace("v", string.Empty), AppData.LocalVersion) > 0)
                                     {
                                         AppData.IsForcibly = true;
                                     }
@@ -159,6 +158,34 @@ namespace DalmeVel.Services
         }
 
         #endregion
+
+        /// <summary>
+        /// Compares two dotted versions segment by segment as numbers; a missing or non-numeric
+        /// segment counts as 0.
+        /// </summary>
+        private static int CompareVersion(string left, string right)
+        {
+            string[] leftParts = left.Split('.');
+            string[] rightParts = right.Split('.');
+            for (int i = 0; i < Math.Max(leftParts.Length, rightParts.Length); i++)
+            {
+                int leftPart = 0;
+                int rightPart = 0;
+                if (i < leftParts.Length)
+                {
+                    int.TryParse(leftParts[i], out leftPart);
+                }
+                if (i < rightParts.Length)
+                {
+                    int.TryParse(rightParts[i], out rightPart);
+                }
+                if (leftPart != rightPart)
+                {
+                    return leftPart.CompareTo(rightPart);
+                }
+            }
+            return 0;
+        }
 
         public void GetVersionAsync()
         {
