@@ -116,9 +116,6 @@ namespace DalmeVel.Services
         /// <returns>操作的执行</returns>
         public void GetKmyeAsync(string ztZtxxId, string kmId)
         {
-            // The customer cache is emptied before the request is sent, so it stays empty until a
-            // customer sync succeeds again.
-            Customers.Clear();
             var httpClientManager = new HttpClientManager();
             httpClientManager.HttpClientDelegate = this;
             httpClientManager.TagId = GET_KMYE_ASYNC_TAG;
@@ -151,8 +148,6 @@ namespace DalmeVel.Services
         /// <returns>操作的执行</returns>
         public void GetCurrencyAccountsAsync(string ztZtxxId, string isNative, string keyWord)
         {
-            // The customer cache is cleared here too, even though this call only lists currencies.
-            Customers.Clear();
             var httpClientManager = new HttpClientManager();
             httpClientManager.HttpClientDelegate = this;
             httpClientManager.TagId = GET_CURRENCYACCOUNTS_ASYNC_TAG;
@@ -338,9 +333,11 @@ namespace DalmeVel.Services
                     // The cache holds the converted list, so later reads see labels, not server
                     // codes.
                     SapGlaccts = response.data;
-                    // Unlike the other branches, this raise has no null check on the handler in
-                    // its condition.
-                    SearchGLAcctComplete(this, new ServiceEventArgs<List<SAPKmxx>>(SapGlaccts));
+                    // The cache is updated even with no handler subscribed.
+                    if (SearchGLAcctComplete != null)
+                    {
+                        SearchGLAcctComplete(this, new ServiceEventArgs<List<SAPKmxx>>(SapGlaccts));
+                    }
                 }
                 else
                 {
@@ -398,8 +395,10 @@ namespace DalmeVel.Services
                 else
                 {
                     Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_SEARCH_GLCUST_ASYNC_TAG + receivedData);
-                    // Raised without checking for a subscriber.
-                    SearchGetZtInfoComplete(this, new ServiceEventArgs<Ztinfo>(null));
+                    if (SearchGetZtInfoComplete != null)
+                    {
+                        SearchGetZtInfoComplete(this, new ServiceEventArgs<Ztinfo>(null));
+                    }
                 }
             }
             else if (tagId == TYYWCZ_INITIAL_ASYNC_TAG)
