@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DalmeVel.Models;
 using DalmeVel.Services;
 using DalmeVel.Services.Models;
 using Xunit;
@@ -87,6 +88,13 @@ namespace Tests.DalmeVel
             service.AsyncGetTbIpInfos();
             Assert.Contains("重庆市", ServerFixture.WaitFor(() => json));
 
+            // a caller listening only for the model: its JSON lookup raises nothing, its model lookup is answered
+            var modelOnly = new IpInfosApiService();
+            TbIpInfo model = null;
+            modelOnly.AsyncGetTbIpInfosByModelCompleted += (s, e) => model = e.Result;
+            modelOnly.AsyncGetTbIpInfos();
+            modelOnly.AsyncGetTbIpInfos("myip", IpInfosApiService.ReturnType.MODEL);
+            Assert.NotNull(ServerFixture.WaitFor(() => model));
         }
     }
 }

@@ -101,8 +101,7 @@ namespace DalmeVel.Services
                     if (e.Error == null)
                     {
                         // This checks that either event has a subscriber, but only the one
-                        // matching type is invoked. So if only the other is subscribed, a
-                        // NullReferenceException follows.
+                        // matching type is invoked, and only when it has a subscriber itself.
                         if (AsyncGetTbIpInfosByModelCompleted != null || AsyncGetTbIpInfosByJsonCompleted != null)
                         {
                             var result = Regex.Unescape(e.Result.Replace("null", @"""""")); 
@@ -117,7 +116,7 @@ namespace DalmeVel.Services
                                             UploadErrorLog(LOG_FORMAT_TAG + getIpAddressUrlFromTb + ip + "；获取IP地址失败：返回信息（" + result + ")");
                                             return;
                                         }
-                                        AsyncGetTbIpInfosByJsonCompleted(sender, new ServiceEventArgs<string>(result));
+                                        AsyncGetTbIpInfosByJsonCompleted?.Invoke(sender, new ServiceEventArgs<string>(result));
                                     }
                                     break;
                                 case ReturnType.MODEL:
@@ -130,7 +129,7 @@ namespace DalmeVel.Services
                                             UploadErrorLog(LOG_FORMAT_TAG + getIpAddressUrlFromTb + ip + "；获取IP地址失败：返回信息（" + result + ")");
                                             return;
                                         }
-                                        AsyncGetTbIpInfosByModelCompleted(sender, new ServiceEventArgs<TbIpInfo>(rest));
+                                        AsyncGetTbIpInfosByModelCompleted?.Invoke(sender, new ServiceEventArgs<TbIpInfo>(rest));
                                     }
                                     break;
                             }
