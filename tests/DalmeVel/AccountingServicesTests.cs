@@ -134,7 +134,7 @@ namespace Tests.DalmeVel
         }
 
         [Fact]
-        public void OpeningBalancesWithoutARowNumberAndAnImportAnsweredWithoutAMessage()
+        public void OpeningBalancesWithoutARowNumberAndImportsAnsweredWithoutAMessage()
         {
             SyncLocalCustomers();
             var service = new QcyeService();
@@ -150,6 +150,11 @@ namespace Tests.DalmeVel
             service.ReceiveResponse("{\"success\":true,\"message\":\"\",\"errCode\":null,\"data\":null}", "ImportAsync", new List<string> { "kh001" });
             Assert.True(imported);
             Assert.Equal("已同步", storage.GetCustomerByID("kh001").QcyeState);
+            string state = null;
+            var invoices = new JxfpService();
+            invoices.ImportCompleted += (s, e) => state = e.Result;
+            invoices.ReceiveResponse("{\"success\":true,\"message\":null,\"errCode\":null,\"data\":null}", "ImportAsync", new List<string> { "kh002" });
+            Assert.Equal("未同步", state);
         }
 
         [Fact]

@@ -98,7 +98,7 @@ namespace DalmeVel.Services
                                         // this phrase in the message. The customer record is saved
                                         // as 已结账 so later screens can read the closed state
                                         // without asking again.
-                                        if (result.message.Contains("已经结账"))
+                                        if (result.message != null && result.message.Contains("已经结账"))
                                         {
                                             customer.JxfpState = "已结账";
                                             new CustomerInfoService().Update(customer);
