@@ -54,6 +54,22 @@ namespace Tests.DalmeVel
         }
 
         [Fact]
+        public void ASalesInvoiceWithAnEmptyDetailEntryIsListed()
+        {
+            var invoice = new { xfSbh = "91500000MA5U000001", ssQj = TaxDate, fpHm = "00012346", fpDate = "2026-11-06 10:20:00", jeHj = "100", seHj = "13", mxList = new object[] { new { je = "100", se = "13", num = "2", sl = "0.13" }, null } };
+            using (var client = new WebClient())
+            {
+                client.Headers["token"] = AppData.Token;
+                client.UploadValues(server.BaseUrl + "sap/fpxx/xxfp/importFpXxFromKhd", new NameValueCollection { { "fpxxVOList", new[] { invoice }.Serialize() } });
+            }
+
+            var service = new XxfpService();
+            Xxfp listed = Result<List<Xxfp>>(h => service.SearchCompleted += h, () => service.SearchAsync("kh001")).Single();
+            Assert.Equal(new[] { "50", "113", "13%" }, new[] { listed.mxList[0].dj, listed.mxList[0].jshj, listed.mxList[0].sl });
+            Assert.Null(listed.mxList[1]);
+        }
+
+        [Fact]
         public void PurchaseInvoicesAreImportedSearchedAndQueried()
         {
             SyncLocalCustomers();
@@ -86,6 +102,23 @@ namespace Tests.DalmeVel
         }
 
         [Fact]
+        public void TaxExemptPurchaseInvoicesKeepTheirLineInBothImports()
+        {
+            SyncLocalCustomers();
+            var initialization = new InitializationService();
+            Result<CheckOutResponse>(h => initialization.CheckOutCompeleted += h, () => initialization.Checkout("zt001", "1", TaxDate));
+
+            // no tax and no rate to convert; the closed period keeps the server from storing them
+            var service = new JxfpService();
+            var invoice = new Jxfp { rzZt = "0", rzQj = TaxDate, fpDate = "2026-11-04 09:00:00", jeHj = "300", seHj = "", sl = "免税" };
+            Assert.Equal("已结账", Result<string>(h => service.ImportCompleted += h, () => service.ImportAsync("kh001", "91500000MA5U000001", new List<Jxfp> { invoice })));
+            Assert.Equal(new[] { "300", "一般货物及劳务" }, new[] { invoice.mxList.Single().je, invoice.mxList.Single().name });
+            invoice = new Jxfp { rzZt = "0", rzQj = TaxDate, fpDate = "2026-11-04 09:00:00", jeHj = "300", seHj = "", sl = "免税" };
+            Assert.Equal("已结账", Result<string>(h => service.ImportCompleted += h, () => service.ImportAsync("kh001", "91500000MA5U000001", new List<Jxfp> { invoice }, "2")));
+            Assert.Equal(new[] { "300", "应税服务" }, new[] { invoice.mxList.Single().je, invoice.mxList.Single().name });
+        }
+
+        [Fact]
         public void OpeningBalancesAreImportedAndTheCustomerMarkedSynced()
         {
             SyncLocalCustomers();
@@ -98,6 +131,30 @@ namespace Tests.DalmeVel
             Assert.Equal("已同步", storage.GetCustomerByID("kh002").QcyeState);
             List<Swlbye> rows = Result<List<Swlbye>>(h => service.GetSbcsyeswLbYeCompleted += h, () => service.GetSbcsyeswLbYeAsync("kh002", "lb1"));
             Assert.Equal(new[] { "1:0.00", "3:88.50" }, rows.Select(r => r.hc + ":" + r.je));
+        }
+
+        [Fact]
+        public void OpeningBalancesWithoutARowNumberAndImportsAnsweredWithoutAMessage()
+        {
+            SyncLocalCustomers();
+            var service = new QcyeService();
+            var balances = new List<Qcye> { new Balance { swlbId = "lb3", je = "20", hc = "2" }, new Balance { swlbId = "lb3", je = "5", hc = "" } };
+            Assert.True(Result<bool>(h => service.ImportCompleted += h, () => service.ImportAsync("kh002", balances)));
+            List<Swlbye> rows = Result<List<Swlbye>>(h => service.GetSbcsyeswLbYeCompleted += h, () => service.GetSbcsyeswLbYeAsync("kh002", "lb3"));
+            Assert.Equal(new[] { ":5.00", "2:20.00" }, rows.Select(r => r.hc + ":" + r.je));
+
+            // the reply to ImportAsync's request, a success without a message, as the HTTP layer hands it over
+            bool? imported = null;
+            service = new QcyeService();
+            service.ImportCompleted += (s, e) => imported = e.Result;
+            service.ReceiveResponse("{\"success\":true,\"message\":\"\",\"errCode\":null,\"data\":null}", "ImportAsync", new List<string> { "kh001" });
+            Assert.True(imported);
+            Assert.Equal("已同步", storage.GetCustomerByID("kh001").QcyeState);
+            string state = null;
+            var invoices = new JxfpService();
+            invoices.ImportCompleted += (s, e) => state = e.Result;
+            invoices.ReceiveResponse("{\"success\":true,\"message\":null,\"errCode\":null,\"data\":null}", "ImportAsync", new List<string> { "kh002" });
+            Assert.Equal("未同步", state);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DalmeVel.Models;
 using DalmeVel.Services;
 using DalmeVel.Services.Models;
 using Xunit;
@@ -33,6 +34,24 @@ namespace Tests.DalmeVel
             Assert.Equal("2.1.0", AppData.ServerVersion);
             Assert.True(AppData.IsForcibly);
             Assert.Equal("修复登录;新增同步;优化", AppData.VersionContent);
+        }
+
+        [Theory]
+        [InlineData("1.9.0", "1.9.0", "1.10.0", false, false)]
+        [InlineData("2.0.0", "1.10.0", "1.9.0", true, true)]
+        public void VersionsWithATwoDigitSegmentCompareAsNumbers(string server, string api, string local, bool upgrade, bool forcibly)
+        {
+            File.WriteAllText(Path.Combine(this.server.UpdateFolder, "FtspWindowsClient_Init_Installer.xml"),
+                "<ResponseVersion><version>v" + server + "</version><content>修复登录</content><apiversion>v" + api + "</apiversion><Forcibly>0</Forcibly></ResponseVersion>");
+            AppData.LocalVersion = local;
+            AppData.IsForcibly = false;
+            var service = new VersionService();
+            ResponseVersion version = null;
+            service.GetVersionCompleted += (s, e) => version = e.Result;
+            service.GetVersionAsync();
+
+            Assert.Equal(upgrade, ServerFixture.WaitFor(() => version).NeedUpgrade);
+            Assert.Equal(forcibly, AppData.IsForcibly);
         }
 
         [Fact]
@@ -68,6 +87,14 @@ namespace Tests.DalmeVel
             service.AsyncGetTbIpInfosByJsonCompleted += (s, e) => json = e.Result;
             service.AsyncGetTbIpInfos();
             Assert.Contains("重庆市", ServerFixture.WaitFor(() => json));
+
+            // a caller listening only for the model: its JSON lookup raises nothing, its model lookup is answered
+            var modelOnly = new IpInfosApiService();
+            TbIpInfo model = null;
+            modelOnly.AsyncGetTbIpInfosByModelCompleted += (s, e) => model = e.Result;
+            modelOnly.AsyncGetTbIpInfos();
+            modelOnly.AsyncGetTbIpInfos("myip", IpInfosApiService.ReturnType.MODEL);
+            Assert.NotNull(ServerFixture.WaitFor(() => model));
         }
     }
 }

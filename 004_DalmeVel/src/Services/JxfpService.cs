@@ -98,7 +98,7 @@ namespace DalmeVel.Services
                                         // this phrase in the message. The customer record is saved
                                         // as 已结账 so later screens can read the closed state
                                         // without asking again.
-                                        if (result.message.Contains("已经结账"))
+                                        if (result.message != null && result.message.Contains("已经结账"))
                                         {
                                             customer.JxfpState = "已结账";
                                             new CustomerInfoService().Update(customer);
@@ -327,6 +327,11 @@ namespace DalmeVel.Services
                     }
                     catch (Exception ex)
                     {
+                        // A failed conversion comes before the list is made in the try block.
+                        if (jxfps[i].mxList == null)
+                        {
+                            jxfps[i].mxList = new List<MxList>();
+                        }
                         jxfps[i].mxList.Add(mxList);
                         Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + @",ImportAsync," + ex.Message);
                     }
@@ -413,6 +418,11 @@ namespace DalmeVel.Services
                     }
                     catch (Exception ex)
                     {
+                        // A failed conversion comes before the list is made in the try block.
+                        if (jxfps[i].mxList == null)
+                        {
+                            jxfps[i].mxList = new List<MxList>();
+                        }
                         jxfps[i].mxList.Add(mxList);
                         Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + @",ImportAsync," + ex.Message);
                     }
