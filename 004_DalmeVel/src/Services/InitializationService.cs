@@ -116,6 +116,9 @@ namespace DalmeVel.Services
         /// <returns>操作的执行</returns>
         public void GetKmyeAsync(string ztZtxxId, string kmId)
         {
+            // The customer cache is emptied before the request is sent, so it stays empty until a
+            // customer sync succeeds again.
+            Customers.Clear();
             var httpClientManager = new HttpClientManager();
             httpClientManager.HttpClientDelegate = this;
             httpClientManager.TagId = GET_KMYE_ASYNC_TAG;
@@ -148,6 +151,8 @@ namespace DalmeVel.Services
         /// <returns>操作的执行</returns>
         public void GetCurrencyAccountsAsync(string ztZtxxId, string isNative, string keyWord)
         {
+            // The customer cache is cleared here too, even though this call only lists currencies.
+            Customers.Clear();
             var httpClientManager = new HttpClientManager();
             httpClientManager.HttpClientDelegate = this;
             httpClientManager.TagId = GET_CURRENCYACCOUNTS_ASYNC_TAG;
