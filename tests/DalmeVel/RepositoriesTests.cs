@@ -45,6 +45,43 @@ namespace Tests.DalmeVel
         }
 
         [Fact]
+        public void ListedCustomersCarryTheirTaxDateThroughAnUpdate()
+        {
+            ICustomerStorage customers = DALSQLiteFactory.Instance.CreateCustomerStorageInstance();
+            customers.Delete("c-2");
+            Assert.True(customers.Create(new Customer { id = "c-2", name = "丙公司", gsswdjNo = "91310000MA1XYZ002", code = "K02", KhxxState = "未同步", TaxDate = "202611" }));
+            Customer listed = customers.GetAllCustomers().Single(c => c.id == "c-2");
+            Assert.Equal("202611", listed.TaxDate);
+            listed.KhxxState = "已同步";
+            Assert.True(customers.Update(listed));
+            Assert.Equal("202611", customers.GetCustomerByID("c-2").TaxDate);
+            Assert.True(customers.Delete("c-2"));
+        }
+
+        [Fact]
+        public void AnUpdateWhoseInsertFailsKeepsTheStoredCustomer()
+        {
+            // A plug-in may add columns to customers (IRepositoriesManager.CheckColumnExists); the insert of
+            // Update then fails, and the stored customer has to stay.
+            ICommonOperatingStorage sql = DALSQLiteFactory.Instance.CreateCommonOperatingStroageInstance();
+            ICustomerStorage customers = DALSQLiteFactory.Instance.CreateCustomerStorageInstance();
+            Assert.Equal(0, sql.ExecuteNonQuery("ALTER TABLE customers RENAME TO customers_kept"));
+            try
+            {
+                sql.ExecuteNonQuery("CREATE TABLE customers AS SELECT * FROM customers_kept WHERE 0; ALTER TABLE customers ADD COLUMN PluginColumn TEXT NULL");
+                Assert.Equal(1, sql.ExecuteNonQuery("INSERT INTO customers (id, name, ExistInLocal, TaxDate) VALUES ('c-3', '丁公司', 0, '202611')"));
+                Assert.False(customers.Update(new Customer { id = "c-3", name = "戊公司", TaxDate = "202612" }));
+                Customer kept = customers.GetCustomerByID("c-3");
+                Assert.NotNull(kept);
+                Assert.Equal("丁公司", kept.name);
+            }
+            finally
+            {
+                sql.ExecuteNonQuery("DROP TABLE customers; ALTER TABLE customers_kept RENAME TO customers");
+            }
+        }
+
+        [Fact]
         public void LogRecordsAreKeptUntilDeleted()
         {
             ILogRecordStorage logs = DALSQLiteFactory.Instance.CreateLogRecordStorageInstance();

@@ -20,7 +20,7 @@ namespace Repositories.Sqlite
             string sql = "SELECT * FROM customers";
             var table = SQLiteHelper.ExecuteQuery(sql);
             // The columns are read by position, so this depends on the order in the customers
-            // CREATE script. TaxDate (index 9) is not read here, unlike in GetCustomerByID.
+            // CREATE script.
             foreach (DataRow row in table.Rows)
             {
                 Customer customer = new Customer();
@@ -34,6 +34,7 @@ namespace Repositories.Sqlite
                 customer.JxfpState = row[6].GetDefaultString(string.Empty).Trim();
                 customer.XxfpState = row[7].GetDefaultString(string.Empty).Trim();
                 customer.SbState = row[8].GetDefaultString(string.Empty).Trim();
+                customer.TaxDate = row[9].GetDefaultString(string.Empty).Trim();
                 customer.code = row[10].GetDefaultString(string.Empty).Trim();
                 customer.KhxxState = row[11].GetDefaultString(string.Empty).Trim();
                 Customers.Add(customer);
@@ -116,12 +117,41 @@ namespace Repositories.Sqlite
         public bool Update(Customer customer)
         {
             bool result = false;
-            // Update is a delete followed by an insert, run as two separate transactions. If the
-            // insert fails, the customer stays deleted. If the id does not exist, nothing is
-            // written.
-            if (Delete(customer.id))
+            // Update is a delete followed by an insert, sent as one batch so that both run in one
+            // transaction: if the insert fails, the delete is rolled back and the stored customer
+            // stays. If the id does not exist, nothing is written.
+            if (GetCustomerByID(customer.id) != null)
             {
-                if (Create(customer))
+                string sql = @"delete from customers where id = @ID;
+                               INSERT INTO customers VALUES(@ID,
+                                                          @Name,
+                                                          @gsswdjNo,
+                                                          @ExistInLocal,
+                                                          @IsApplyByNetwork,
+                                                          @BeginDataState,
+                                                          @InInvoiceState,
+                                                          @OutInvoiceState,
+                                                          @DeclarationState,
+                                                          @TaxDate,
+                                                          @Code,
+                                                          @CustomerState)";
+                SQLiteParameter[] paras =  { 
+                                           new SQLiteParameter("@ID",customer.id),
+                                           new SQLiteParameter("@Name",customer.name),
+                                           new SQLiteParameter("@gsswdjNo",customer.gsswdjNo),
+                                           new SQLiteParameter("@ExistInLocal",customer.ExistInLocal),
+                                           new SQLiteParameter("@IsApplyByNetwork",customer.IsApplyByNetwork),
+                                           new SQLiteParameter("@BeginDataState",customer.QcyeState),
+                                           new SQLiteParameter("@InInvoiceState",customer.JxfpState),
+                                           new SQLiteParameter("@OutInvoiceState",customer.XxfpState),
+                                           new SQLiteParameter("@DeclarationState",customer.SbState),
+                                           new SQLiteParameter("@TaxDate", customer.TaxDate),
+                                           new SQLiteParameter("@Code",customer.code),
+                                           new SQLiteParameter("@CustomerState",customer.KhxxState)
+                                           };
+                // Success means one row deleted and one inserted. -1 from a failure also gives
+                // false.
+                if (SQLiteHelper.ExecuteNonQuery(sql, paras) == 2)
                 {
                     result = true;
                 }
