@@ -246,7 +246,6 @@ namespace DalmeVel.UI.Views
                                     // logon window opens non-modally in its place.
                                     LoginService.HasLogin = false;                                           
                                     LogonWindow l = new LogonWindow();                                        
-                                    l.Owner = this; 
                                     this.Close();
                                     this.tabMainControl.Items.Clear();
                                     PluginManager.MainWindows.Clear();
@@ -282,7 +281,7 @@ namespace DalmeVel.UI.Views
                         if (e2.Result)
                         {
                             SetAppData();
-                            PluginManager.MainWindows?[0]?.LoadDataAsync(null);
+                            PluginManager.MainWindows?.FirstOrDefault()?.LoadDataAsync(null);
                         }
                     };
                     // Plugins are told about the logout and the tabs are cleared before the modal
@@ -363,7 +362,7 @@ namespace DalmeVel.UI.Views
                              if (e2.Result)
                              {
                                  SetAppData();
-                                 PluginManager.MainWindows?[0]?.LoadDataAsync(null);
+                                 PluginManager.MainWindows?.FirstOrDefault()?.LoadDataAsync(null);
                              }
                          };
                          this.ClearControl();
@@ -378,7 +377,7 @@ namespace DalmeVel.UI.Views
         /// </summary>
         private void ClearControl()
         {
-            PluginManager.MainWindows?[0].LogOutSuccessAsync();
+            PluginManager.MainWindows?.FirstOrDefault()?.LogOutSuccessAsync();
             if (SystemInfoManager.systemInfo.ProductType != ProductType.ClientProduct)
             {
                 this.tabMainControl.Items.Clear();
@@ -480,8 +479,9 @@ namespace DalmeVel.UI.Views
                     {
                         PluginManager.MainWindows[i].LoadDataAsync(e1.Result);
                     }
-                    this.waittingControl.Visibility = Visibility.Hidden;
                 }
+                this.waittingControl.Visibility = Visibility.Hidden;
+                gridSynchControl.Visibility = Visibility.Visible;
                 SynCustomerInfo(cis);
                 // Customers the server returned that are not in local data are listed for the user
                 // in a dialog.
@@ -493,6 +493,13 @@ namespace DalmeVel.UI.Views
                 }               
                 PluginManager.MainWindows[0].LoadDataAsync(null);
 
+            };
+            // The service reports a failed sync, an empty customer list too, only through
+            // WebErrorOccurred, so the controls come back there as well.
+            cis.WebErrorOccurred += (sender1, e1) =>
+            {
+                this.waittingControl.Visibility = Visibility.Hidden;
+                gridSynchControl.Visibility = Visibility.Visible;
             };
             cis.SyncCustomerAsync(1, 1000);
         }
@@ -522,7 +529,10 @@ namespace DalmeVel.UI.Views
                         // The server id is copied onto the local detail so the upload updates the
                         // existing server record.
                         cd.id = item.id;
-                        cis.UpdateCustomerBaseInfoCompleted += (sender2, e2) =>
+                        // Each customer uploads through its own service, so a completion runs only
+                        // the handlers of the customer it answers.
+                        CustomerInfoService customerService = new CustomerInfoService();
+                        customerService.UpdateCustomerBaseInfoCompleted += (sender2, e2) =>
                           {
                               if (!e2.Result && hasShowCusWrongMsg)
                               {
@@ -532,9 +542,9 @@ namespace DalmeVel.UI.Views
                               }
                           };
 
-                        cis.UpLoadCustomerBaseInfoAsync(cd);
+                        customerService.UpLoadCustomerBaseInfoAsync(cd);
 
-                        cis.UpdateTaxesInfoCompleted += (sender2, e2) =>
+                        customerService.UpdateTaxesInfoCompleted += (sender2, e2) =>
                           {
                               if (e2.Result.success)
                               {
@@ -562,7 +572,7 @@ namespace DalmeVel.UI.Views
                                   }
                               }
                           };
-                        cis.UpLoadTaxesInfoAsync(cd);
+                        customerService.UpLoadTaxesInfoAsync(cd);
                     }
                 }
             }
