@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -143,7 +144,8 @@ namespace DalmeVel.UI.Views
                     checkCode = vc.CheckCode;
                 };
 
-                loginService.LoginAsync("tray.user@login.example", "PASSWORD_PLACEHOLDER", IsRememberPassword.IsChecked.Value);
+                // The tray mode's account comes from the .config (trayLoginName, trayPassword).
+                loginService.LoginAsync(ConfigurationManager.AppSettings["trayLoginName"], ConfigurationManager.AppSettings["trayPassword"], IsRememberPassword.IsChecked.Value);
             }
             else
             {
