@@ -145,11 +145,12 @@ namespace DalmeVel.UI.Views
 
         private void Label_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            // Re-enabled only when the countdown below finishes.
+            // Re-enabled when the countdown below finishes, or at once when the request fails.
             lblGetCode.IsEnabled = false;
             var service = new FiscalAssistantService();
             service.WebErrorOccurred += (sender1, e1) =>
             {
+                lblGetCode.IsEnabled = true;
                 new ResultMsgWindow(e1.Result).ShowDialog();
             };
             service.SyncInitMsgCodeCompleted += (sender1, e1) =>

@@ -42,6 +42,10 @@ namespace DalmeVel.UI.Views
 
         private void TimerEventProcessor(Object myObject, EventArgs myEventArgs)
         {
+            // Stopped so the next window's Start counts its 1.5 s from the beginning, and the
+            // handler removed so the timer neither holds this window nor closes it again.
+            myTimer.Stop();
+            myTimer.Tick -= new EventHandler(TimerEventProcessor);
             this.Close();
         }
     }
