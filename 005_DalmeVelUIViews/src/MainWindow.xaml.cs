@@ -491,7 +491,7 @@ namespace DalmeVel.UI.Views
                     mw.Owner = this;
                     mw.ShowDialog();
                 }               
-                PluginManager.MainWindows[0].LoadDataAsync(null);
+                PluginManager.MainWindows.FirstOrDefault()?.LoadDataAsync(null);
 
             };
             // The service reports a failed sync, an empty customer list too, only through
