@@ -85,8 +85,9 @@ namespace DalmeVel.Services
                         // GetVersionCompleted is not raised.
                         if (!string.IsNullOrEmpty(AppData.ServerVersion) && !string.IsNullOrEmpty(AppData.LocalVersion))
                         {
-                            // Compared segment by segment as numbers: "1.10" is above "1.9".
-                            responseVersion.NeedUpgrade = CompareVersion(AppData.ServerVersion, AppData.LocalVersion) > 0;
+                            // Compared as versions, segment by segment as numbers: "1.10" is above "1.9"; a
+                            // malformed version throws and is caught below.
+                            responseVersion.NeedUpgrade = new Version(AppData.ServerVersion) > new Version(AppData.LocalVersion);
                             // Full-width full stops and semicolons become ";" so the release notes
                             // can be split on a single separator.
                             responseVersion.content = responseVersion.content.Replace("。", ";").Replace("；", ";");
@@ -100,7 +101,7 @@ namespace DalmeVel.Services
                                 // it.
                                 if (responseVersion.Forcibly == "0")
                                 {
-                                    if (CompareVersion(responseVersion.apiversion.Replace("v", string.Empty), AppData.LocalVersion) > 0)
+                                    if (new Version(responseVersion.apiversion.Replace("v", string.Empty)) > new Version(AppData.LocalVersion))
                                     {
                                         AppData.IsForcibly = true;
                                     }
@@ -158,34 +159,6 @@ namespace DalmeVel.Services
         }
 
         #endregion
-
-        /// <summary>
-        /// Compares two dotted versions segment by segment as numbers; a missing or non-numeric
-        /// segment counts as 0.
-        /// </summary>
-        private static int CompareVersion(string left, string right)
-        {
-            string[] leftParts = left.Split('.');
-            string[] rightParts = right.Split('.');
-            for (int i = 0; i < Math.Max(leftParts.Length, rightParts.Length); i++)
-            {
-                int leftPart = 0;
-                int rightPart = 0;
-                if (i < leftParts.Length)
-                {
-                    int.TryParse(leftParts[i], out leftPart);
-                }
-                if (i < rightParts.Length)
-                {
-                    int.TryParse(rightParts[i], out rightPart);
-                }
-                if (leftPart != rightPart)
-                {
-                    return leftPart.CompareTo(rightPart);
-                }
-            }
-            return 0;
-        }
 
         public void GetVersionAsync()
         {
