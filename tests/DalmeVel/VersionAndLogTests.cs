@@ -39,6 +39,7 @@ namespace Tests.DalmeVel
         [Theory]
         [InlineData("1.9.0", "1.9.0", "1.10.0", false, false)]
         [InlineData("2.0.0", "1.10.0", "1.9.0", true, true)]
+        [InlineData("1.0.1", "1.0.0", "0", true, true)]
         public void VersionsWithATwoDigitSegmentCompareAsNumbers(string server, string api, string local, bool upgrade, bool forcibly)
         {
             File.WriteAllText(Path.Combine(this.server.UpdateFolder, "FtspWindowsClient_Init_Installer.xml"),

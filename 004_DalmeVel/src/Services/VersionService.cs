@@ -86,8 +86,10 @@ namespace DalmeVel.Services
                         if (!string.IsNullOrEmpty(AppData.ServerVersion) && !string.IsNullOrEmpty(AppData.LocalVersion))
                         {
                             // Compared as versions, segment by segment as numbers: "1.10" is above "1.9"; a
-                            // malformed version throws and is caught below.
-                            responseVersion.NeedUpgrade = new Version(AppData.ServerVersion) > new Version(AppData.LocalVersion);
+                            // single number such as the default "0" is a major version; a malformed version
+                            // throws and is caught below.
+                            Version localVersion = new Version(AppData.LocalVersion.Contains(".") ? AppData.LocalVersion : AppData.LocalVersion + ".0");
+                            responseVersion.NeedUpgrade = new Version(AppData.ServerVersion) > localVersion;
                             // Full-width full stops and semicolons become ";" so the release notes
                             // can be split on a single separator.
                             responseVersion.content = responseVersion.content.Replace("。", ";").Replace("；", ";");
@@ -101,7 +103,7 @@ namespace DalmeVel.Services
                                 // it.
                                 if (responseVersion.Forcibly == "0")
                                 {
-                                    if (new Version(responseVersion.apiversion.Replace("v", string.Empty)) > new Version(AppData.LocalVersion))
+                                    if (new Version(responseVersion.apiversion.Replace("v", string.Empty)) > localVersion)
                                     {
                                         AppData.IsForcibly = true;
                                     }
