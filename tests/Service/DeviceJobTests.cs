@@ -18,7 +18,7 @@ namespace Tests.Service
     /// <summary>
     /// The extraction service's device jobs (S7, S8, S10 of JOBS.md) through its extraction pass, with the device
     /// stand-ins of stubs/ answering from the descriptions each test writes, against the server stand-in. The USB hub's
-    /// table is MariaDB's mbusbdb.usbkeytb (001_Common/src/Common/MySQL/mbusbdb.sql) at the server that MelreMex.exe.config
+    /// table is MariaDB's mbusbdb.usbkeytb (Common/MySQL/mbusbdb.sql) at the server that MelreMex.exe.config
     /// names; .ci/run starts it.
     /// </summary>
     public class DeviceJobTests : ServiceTestBase
@@ -208,10 +208,10 @@ namespace Tests.Service
             }
             catch (MySqlException ex)
             {
-                throw new InvalidOperationException("MariaDB is not reachable at " + AppData.MySqlServer + " (mysqlServer of MelreMex.exe.config) as the service's user: start it and load 001_Common/src/Common/MySQL/mbusbdb.sql as .ci/run does.", ex);
+                throw new InvalidOperationException("MariaDB is not reachable at " + AppData.MySqlServer + " (mysqlServer of MelreMex.exe.config) as the service's user: start it and load Common/MySQL/mbusbdb.sql as .ci/run does.", ex);
             }
             Assert.True(MySQLHelper.ExecuteQuery("select devid from usbkeytb where qysh=@qysh;", parameters()).Rows.Count == (devid == null ? 0 : 1),
-                "mbusbdb.usbkeytb is missing at " + AppData.MySqlServer + ": load 001_Common/src/Common/MySQL/mbusbdb.sql as .ci/run does.");
+                "mbusbdb.usbkeytb is missing at " + AppData.MySqlServer + ": load Common/MySQL/mbusbdb.sql as .ci/run does.");
         }
     }
 }
