@@ -47,9 +47,7 @@ namespace ReadAreaCode
         /// <returns></returns>
         public static int ReadInvoice(StringBuilder cxfs, StringBuilder sh)
         {
-            int iRtn = 0;
-            iRtn = ReadInvoices(cxfs, sh);
-            return iRtn;
+            return ReadInvoices(cxfs, sh);
         }
 
         public static SkpInfo SKPXXCX()
