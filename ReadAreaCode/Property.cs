@@ -165,7 +165,6 @@ namespace ReadAreaCode
             // Builds the response as: response/result(code, message), then an optional data node
             // holding one Inv_Info per invoice. VAT invoices come first, then motor-vehicle
             // invoices.
-            string extractionResult = string.Empty;
             //1.创建XML文档
             XmlDocument xmlDoc = new XmlDocument();
             // The working directory is switched to the data path before the queries run. The
@@ -226,8 +225,7 @@ namespace ReadAreaCode
             }
             // The response is appended last, so it is the document's single root in every branch.
             xmlDoc.AppendChild(xmlResponse);
-            extractionResult = xmlDoc.OuterXml;
-            return extractionResult;
+            return xmlDoc.OuterXml;
         }
 
         /// <summary>

@@ -32,7 +32,6 @@ namespace ReadAreaCode
 
         public string ExtractionJS(Tuple<string, string> extractPeriod)
         {
-            string resultxml = string.Empty;
             XmlDocument xmlDoc = new XmlDocument();
             XmlDeclaration xmlDecl = xmlDoc.CreateXmlDeclaration("1.0", "GBK", null);
             xmlDoc.AppendChild(xmlDecl);
@@ -66,8 +65,7 @@ namespace ReadAreaCode
             }
 
             xmlDoc.AppendChild(response);
-            resultxml = xmlDoc.OuterXml;
-            return resultxml;
+            return xmlDoc.OuterXml;
         }
 
         /// <summary>
