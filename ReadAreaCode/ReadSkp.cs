@@ -194,7 +194,7 @@ namespace ReadAreaCode
         /// </summary>
         public static bool ReadGPSJs(System.Text.StringBuilder nsrsbh, System.Text.StringBuilder skpbh, System.Text.StringBuilder returnValue, int returnSize)
         {
-            bool gifSaveRes = false;
+            bool readResult = false;
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             //加载指定的Encry.dll
             hModule = NativeMethod.LoadLibrary(AppDomain.CurrentDomain.BaseDirectory + "\\Encry.dll");
@@ -206,10 +206,10 @@ namespace ReadAreaCode
             var proc1 = (ReadGPSJDynamic)Marshal.GetDelegateForFunctionPointer(proc, typeof(ReadGPSJDynamic));
 
             //使用方法
-            gifSaveRes = ReadGPSJ(nsrsbh, skpbh, returnValue, returnSize);
+            readResult = ReadGPSJ(nsrsbh, skpbh, returnValue, returnSize);
 
             NativeMethod.FreeLibrary(hModule);
-            return gifSaveRes;
+            return readResult;
         }
 
         #endregion
