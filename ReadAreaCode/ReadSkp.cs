@@ -47,9 +47,7 @@ namespace ReadAreaCode
         /// <returns></returns>
         public static int ReadInvoice(StringBuilder cxfs, StringBuilder sh)
         {
-            int iRtn = 0;
-            iRtn = ReadInvoices(cxfs, sh);
-            return iRtn;
+            return ReadInvoices(cxfs, sh);
         }
 
         public static SkpInfo SKPXXCX()
@@ -196,7 +194,7 @@ namespace ReadAreaCode
         /// </summary>
         public static bool ReadGPSJs(System.Text.StringBuilder nsrsbh, System.Text.StringBuilder skpbh, System.Text.StringBuilder returnValue, int returnSize)
         {
-            bool gifSaveRes = false;
+            bool readResult = false;
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             //加载指定的Encry.dll
             hModule = NativeMethod.LoadLibrary(AppDomain.CurrentDomain.BaseDirectory + "\\Encry.dll");
@@ -208,10 +206,10 @@ namespace ReadAreaCode
             var proc1 = (ReadGPSJDynamic)Marshal.GetDelegateForFunctionPointer(proc, typeof(ReadGPSJDynamic));
 
             //使用方法
-            gifSaveRes = ReadGPSJ(nsrsbh, skpbh, returnValue, returnSize);
+            readResult = ReadGPSJ(nsrsbh, skpbh, returnValue, returnSize);
 
             NativeMethod.FreeLibrary(hModule);
-            return gifSaveRes;
+            return readResult;
         }
 
         #endregion
