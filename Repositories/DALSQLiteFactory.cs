@@ -58,7 +58,7 @@ namespace Repositories
         }
         public ICommonOperatingStorage CreateCommonOperatingStroageInstance()
         {
-            return new CommonOperatingStroage();
+            return new CommonOperatingStorage();
         }
 
         public ISystemInfoStorage CreateSystemInfoStorageInstance()

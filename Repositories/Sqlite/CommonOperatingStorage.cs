@@ -6,7 +6,7 @@ namespace Repositories.Sqlite
     /// <summary>
     /// 提供基本的数据访问操作，以供其它功能使用
     /// </summary>
-    class CommonOperatingStroage:ICommonOperatingStorage
+    class CommonOperatingStorage:ICommonOperatingStorage
     {
 
         /// <summary>
