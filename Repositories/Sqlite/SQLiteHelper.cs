@@ -16,14 +16,14 @@ namespace Repositories.Sqlite
         private static string localFilePath;
         private static string connectionString;
         /// <summary>
-        /// connectionStrings has no password and is used only when opening with the key fails, for
+        /// The connection string with no password, used only when opening with the key fails, for
         /// example on a database created without encryption.
         /// </summary>
-        private static string connectionStrings;
+        private static string connectionStringWithoutPassword;
         private static string sqlitepassword;
         private static void SetConnectionString()
         {
-            connectionStrings = "Data Source=|DataDirectory|\\" + DataBase + ";Version=3;Pooling=true;FailIfMissing=false;";
+            connectionStringWithoutPassword = "Data Source=|DataDirectory|\\" + DataBase + ";Version=3;Pooling=true;FailIfMissing=false;";
             connectionString = "Data Source=|DataDirectory|\\" + DataBase + ";Version=3;Pooling=true;FailIfMissing=false;" + "Password=" + sqlitepassword;
 
             // The file path for the existence check comes from the executable's folder.
@@ -68,7 +68,7 @@ namespace Repositories.Sqlite
                     }
                     catch (SQLiteException)
                     {
-                        using (conn = new SQLiteConnection(connectionStrings))
+                        using (conn = new SQLiteConnection(connectionStringWithoutPassword))
                         {
                             conn.Open();
                             conn.ChangePassword(sqlitepassword);
