@@ -102,7 +102,7 @@ namespace Repositories
                                                 item.SetValue(obj, row[column.ColumnName].GetDefaultInt64(0), null);
                                                 break;
                                             case "System.DateTime":
-                                                item.SetValue(obj, row[column.ColumnName].GetDefaultDateTime(Convert.ToDateTime("0001-01-01")), null);
+                                                item.SetValue(obj, row[column.ColumnName].GetDefaultDateTime(DateTime.MinValue), null);
                                                 break;
                                             case "System.Boolean":
                                                 item.SetValue(obj, row[column.ColumnName].GetDefaultBoolean(false), null);
