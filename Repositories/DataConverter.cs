@@ -90,7 +90,7 @@ namespace Repositories
                                         // as "" or 0, and DateTime.MinValue for dates. Nullable
                                         // and other types get the raw cell value, so DBNull can go
                                         // into them or make SetValue throw.
-                                        switch (item.PropertyType.FullName.ToString())
+                                        switch (item.PropertyType.FullName)
                                         {
                                             case "System.String":
                                                 item.SetValue(obj, row[column.ColumnName].GetDefaultString(string.Empty), null);
