@@ -38,8 +38,8 @@ namespace Repositories
         /// <summary>
         /// 删除用户
         /// </summary>
-        /// <param name="id">ID</param>
+        /// <param name="loginName">登录名</param>
         /// <returns>bool</returns>
-        bool Delete(string id);
+        bool Delete(string loginName);
     }
 }
