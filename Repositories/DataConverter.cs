@@ -90,7 +90,7 @@ namespace Repositories
                                         // as "" or 0, and DateTime.MinValue for dates. Nullable
                                         // and other types get the raw cell value, so DBNull can go
                                         // into them or make SetValue throw.
-                                        switch (item.PropertyType.FullName.ToString())
+                                        switch (item.PropertyType.FullName)
                                         {
                                             case "System.String":
                                                 item.SetValue(obj, row[column.ColumnName].GetDefaultString(string.Empty), null);
@@ -102,7 +102,7 @@ namespace Repositories
                                                 item.SetValue(obj, row[column.ColumnName].GetDefaultInt64(0), null);
                                                 break;
                                             case "System.DateTime":
-                                                item.SetValue(obj, row[column.ColumnName].GetDefaultDateTime(Convert.ToDateTime("0001-01-01")), null);
+                                                item.SetValue(obj, row[column.ColumnName].GetDefaultDateTime(DateTime.MinValue), null);
                                                 break;
                                             case "System.Boolean":
                                                 item.SetValue(obj, row[column.ColumnName].GetDefaultBoolean(false), null);
