@@ -6,11 +6,11 @@ using System.Windows.Media.Animation;
 namespace DalmeVel.UI.Views.UserControls
 {
     /// <summary>
-    /// LoadingWaittingControl.xaml 的交互逻辑：等待动画。
+    /// LoadingWaitingControl.xaml 的交互逻辑：等待动画。
     /// </summary>
-    public partial class LoadingWaittingControl : UserControl
+    public partial class LoadingWaitingControl : UserControl
     {
-        public LoadingWaittingControl()
+        public LoadingWaitingControl()
         {
             InitializeComponent();
         }
