@@ -54,7 +54,7 @@ namespace DalmeVel.UI.Views
             if (!LoginService.Debut || !File.Exists(Environment.CurrentDirectory + "\\CustomerInfo.dll"))
             {
                 this.gridSynchControl.Visibility = Visibility.Hidden;
-                this.waittingControl.Visibility = Visibility.Hidden;
+                this.waitingControl.Visibility = Visibility.Hidden;
             }
             else
             {
@@ -62,7 +62,7 @@ namespace DalmeVel.UI.Views
                     SystemInfoManager.systemInfo.ProductType == ProductType.ClientProduct)
                 {
                     this.gridSynchControl.Visibility = Visibility.Hidden;
-                    this.waittingControl.Visibility = Visibility.Hidden;
+                    this.waitingControl.Visibility = Visibility.Hidden;
                 }
             }
             SetAppData();
@@ -466,7 +466,7 @@ namespace DalmeVel.UI.Views
         {
             // The sync button stays hidden while the request runs so the user cannot start a
             // second sync.
-            waittingControl.Visibility = Visibility.Visible;
+            waitingControl.Visibility = Visibility.Visible;
             gridSynchControl.Visibility = Visibility.Hidden;
             CustomerInfoService cis = new CustomerInfoService();
             cis.SyncCustomerCompleted += (sender1, e1) =>
@@ -480,7 +480,7 @@ namespace DalmeVel.UI.Views
                         PluginManager.MainWindows[i].LoadDataAsync(e1.Result);
                     }
                 }
-                this.waittingControl.Visibility = Visibility.Hidden;
+                this.waitingControl.Visibility = Visibility.Hidden;
                 gridSynchControl.Visibility = Visibility.Visible;
                 SynCustomerInfo(cis);
                 // Customers the server returned that are not in local data are listed for the user
@@ -498,7 +498,7 @@ namespace DalmeVel.UI.Views
             // WebErrorOccurred, so the controls come back there as well.
             cis.WebErrorOccurred += (sender1, e1) =>
             {
-                this.waittingControl.Visibility = Visibility.Hidden;
+                this.waitingControl.Visibility = Visibility.Hidden;
                 gridSynchControl.Visibility = Visibility.Visible;
             };
             cis.SyncCustomerAsync(1, 1000);
