@@ -7,11 +7,11 @@ using System.Windows.Media.Imaging;
 namespace DalmeVel.UI.Views.MessageWindow
 {
     /// <summary>
-    /// WarringMsgWindow.xaml 的交互逻辑
+    /// WarningMsgWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class WarringMsgWindow : Window
+    public partial class WarningMsgWindow : Window
     {
-        internal WarringMsgWindow()
+        internal WarningMsgWindow()
         {
             InitializeComponent();
         }
@@ -20,7 +20,7 @@ namespace DalmeVel.UI.Views.MessageWindow
         /// msg needs at least two items: the first is the heading and the second the body. Fewer
         /// items throw; extra ones are ignored.
         /// </summary>
-        internal WarringMsgWindow(List<string> msg)
+        internal WarningMsgWindow(List<string> msg)
         {
             InitializeComponent();
             this.txtTopMsg.Text = msg[0];
