@@ -90,12 +90,12 @@ namespace DalmeVel.UI.Views
             switch (SystemInfoManager.systemInfo.TabControlType)
             {
                 case TabControlType.DefaultTab:
-                    girdRowDefinitionTitle.Height = new GridLength(SystemInfoManager.systemInfo.NoTabHeight);
+                    gridRowDefinitionTitle.Height = new GridLength(SystemInfoManager.systemInfo.NoTabHeight);
                     break;
                 case TabControlType.DefinedTab:
                     // The defined tab style always uses a fixed 140 px title row and ignores
                     // NoTabHeight.
-                    girdRowDefinitionTitle.Height = new GridLength(140);
+                    gridRowDefinitionTitle.Height = new GridLength(140);
                     break;
                 default:
                     break;
