@@ -116,7 +116,7 @@ namespace DalmeVel.UI.Views
         }
 
         private bool isFormSizeChange;
-        private bool isTab4Foucs;
+        private bool isLastTabFocus;
         private bool hasShowRightMsg;
         private bool hasShowWrongMsg;
         private bool hasShowCusWrongMsg;
@@ -620,9 +620,9 @@ namespace DalmeVel.UI.Views
             {
                 // SelectionChanged also bubbles up from child selectors. The flag stops repeated
                 // loads until another tab is chosen.
-                if (isTab4Foucs == false)
+                if (isLastTabFocus == false)
                 {
-                    isTab4Foucs = true;
+                    isLastTabFocus = true;
                     try
                     {
                         PluginManager.MainWindows[PluginManager.MainWindows.Count - 1].LoadDataAsync(null);                      
@@ -635,7 +635,7 @@ namespace DalmeVel.UI.Views
             }
             else
             {
-                isTab4Foucs = false;
+                isLastTabFocus = false;
             }
         }
 
