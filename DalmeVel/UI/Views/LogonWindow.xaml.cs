@@ -256,8 +256,8 @@ namespace DalmeVel.UI.Views
                                 txbWrongMsg.Text = e1.Result;
                                 // After a failed login the captcha is replaced, so the code
                                 // already typed can no longer be reused.
-                                ImgValud.Visibility = Visibility.Visible;
-                                ImgValud.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
+                                imgValidResult.Visibility = Visibility.Visible;
+                                imgValidResult.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
                                 ValidCode vc = new ValidCode(4, ValidCode.CodeType.Numbers);
                                 imgValid.Source = BitmapFrame.Create(vc.CreateCheckCodeImage());
                                 checkCode = vc.CheckCode;
@@ -278,8 +278,8 @@ namespace DalmeVel.UI.Views
                             // Any non-null server text is replaced by a fixed busy message. When
                             // Result is null, the previous message stays.
                             if (e1.Result != null) txbWrongMsg.Text = "服务器繁忙,请稍后重试";
-                            ImgValud.Visibility = Visibility.Visible;
-                            ImgValud.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
+                            imgValidResult.Visibility = Visibility.Visible;
+                            imgValidResult.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
 
                             ValidCode vc = new ValidCode(4, ValidCode.CodeType.Numbers);
                             imgValid.Source = BitmapFrame.Create(vc.CreateCheckCodeImage());
@@ -320,8 +320,8 @@ namespace DalmeVel.UI.Views
             // the new code is made.
             if (txtValid.Text.Trim().Length > 0)
             {
-                ImgValud.Visibility = Visibility.Visible;
-                ImgValud.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
+                imgValidResult.Visibility = Visibility.Visible;
+                imgValidResult.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
             }
 
             ValidCode vc = new ValidCode(4, ValidCode.CodeType.Numbers);
@@ -355,14 +355,14 @@ namespace DalmeVel.UI.Views
             {
                 if (txtValid.Text.Trim().Length >= 1 && txtValid.Text.Trim().Length <= 4)
                 {
-                    ImgValud.Visibility = Visibility.Visible;
-                    ImgValud.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184723.png", UriKind.Relative));
+                    imgValidResult.Visibility = Visibility.Visible;
+                    imgValidResult.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184723.png", UriKind.Relative));
                     txbWrongMsg.Text = string.Empty;
                 }
                 else
                 {
-                    ImgValud.Visibility = Visibility.Visible;
-                    ImgValud.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
+                    imgValidResult.Visibility = Visibility.Visible;
+                    imgValidResult.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
                     txbWrongMsg.Text = "请输入验证码";
                 }
             }
@@ -372,15 +372,15 @@ namespace DalmeVel.UI.Views
                 // MaxLength in XAML caps input at 4.
                 if (txtValid.Text.Trim().Length == 4)
                 {
-                    ImgValud.Visibility = Visibility.Visible;
+                    imgValidResult.Visibility = Visibility.Visible;
                     if (txtValid.Text.ToUpper().Trim() == checkCode.ToUpper())
                     {
-                        ImgValud.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184723.png", UriKind.Relative));
+                        imgValidResult.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184723.png", UriKind.Relative));
                         txbWrongMsg.Text = string.Empty;
                     }
                     else
                     {
-                        ImgValud.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
+                        imgValidResult.Source = new BitmapImage(new Uri("/DalmeVel.UI;component/Image/1184721.png", UriKind.Relative));
                         txbWrongMsg.Text = "验证码错误";
                     }
                 }
@@ -388,7 +388,7 @@ namespace DalmeVel.UI.Views
                 {
                     // Hidden, not Collapsed, keeps the icon's Auto column width, so the captcha
                     // box does not resize while typing.
-                    ImgValud.Visibility = Visibility.Hidden;
+                    imgValidResult.Visibility = Visibility.Hidden;
                 }
             }
         }
