@@ -54,7 +54,7 @@ namespace DalmeVel.UI.Views
             if (!LoginService.Debut || !File.Exists(Environment.CurrentDirectory + "\\CustomerInfo.dll"))
             {
                 this.gridSynchControl.Visibility = Visibility.Hidden;
-                this.waittingControl.Visibility = Visibility.Hidden;
+                this.waitingControl.Visibility = Visibility.Hidden;
             }
             else
             {
@@ -62,7 +62,7 @@ namespace DalmeVel.UI.Views
                     SystemInfoManager.systemInfo.ProductType == ProductType.ClientProduct)
                 {
                     this.gridSynchControl.Visibility = Visibility.Hidden;
-                    this.waittingControl.Visibility = Visibility.Hidden;
+                    this.waitingControl.Visibility = Visibility.Hidden;
                 }
             }
             SetAppData();
@@ -90,12 +90,12 @@ namespace DalmeVel.UI.Views
             switch (SystemInfoManager.systemInfo.TabControlType)
             {
                 case TabControlType.DefaultTab:
-                    girdRowDefinitionTitle.Height = new GridLength(SystemInfoManager.systemInfo.NoTabHeight);
+                    gridRowDefinitionTitle.Height = new GridLength(SystemInfoManager.systemInfo.NoTabHeight);
                     break;
                 case TabControlType.DefinedTab:
                     // The defined tab style always uses a fixed 140 px title row and ignores
                     // NoTabHeight.
-                    girdRowDefinitionTitle.Height = new GridLength(140);
+                    gridRowDefinitionTitle.Height = new GridLength(140);
                     break;
                 default:
                     break;
@@ -116,7 +116,7 @@ namespace DalmeVel.UI.Views
         }
 
         private bool isFormSizeChange;
-        private bool isTab4Foucs;
+        private bool isLastTabFocus;
         private bool hasShowRightMsg;
         private bool hasShowWrongMsg;
         private bool hasShowCusWrongMsg;
@@ -466,7 +466,7 @@ namespace DalmeVel.UI.Views
         {
             // The sync button stays hidden while the request runs so the user cannot start a
             // second sync.
-            waittingControl.Visibility = Visibility.Visible;
+            waitingControl.Visibility = Visibility.Visible;
             gridSynchControl.Visibility = Visibility.Hidden;
             CustomerInfoService cis = new CustomerInfoService();
             cis.SyncCustomerCompleted += (sender1, e1) =>
@@ -480,7 +480,7 @@ namespace DalmeVel.UI.Views
                         PluginManager.MainWindows[i].LoadDataAsync(e1.Result);
                     }
                 }
-                this.waittingControl.Visibility = Visibility.Hidden;
+                this.waitingControl.Visibility = Visibility.Hidden;
                 gridSynchControl.Visibility = Visibility.Visible;
                 SynCustomerInfo(cis);
                 // Customers the server returned that are not in local data are listed for the user
@@ -498,7 +498,7 @@ namespace DalmeVel.UI.Views
             // WebErrorOccurred, so the controls come back there as well.
             cis.WebErrorOccurred += (sender1, e1) =>
             {
-                this.waittingControl.Visibility = Visibility.Hidden;
+                this.waitingControl.Visibility = Visibility.Hidden;
                 gridSynchControl.Visibility = Visibility.Visible;
             };
             cis.SyncCustomerAsync(1, 1000);
@@ -620,9 +620,9 @@ namespace DalmeVel.UI.Views
             {
                 // SelectionChanged also bubbles up from child selectors. The flag stops repeated
                 // loads until another tab is chosen.
-                if (isTab4Foucs == false)
+                if (isLastTabFocus == false)
                 {
-                    isTab4Foucs = true;
+                    isLastTabFocus = true;
                     try
                     {
                         PluginManager.MainWindows[PluginManager.MainWindows.Count - 1].LoadDataAsync(null);                      
@@ -635,7 +635,7 @@ namespace DalmeVel.UI.Views
             }
             else
             {
-                isTab4Foucs = false;
+                isLastTabFocus = false;
             }
         }
 
