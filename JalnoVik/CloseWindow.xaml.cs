@@ -16,7 +16,7 @@ namespace JalnoVik
         /// <summary>
         /// 选择完成。
         /// </summary>
-        public event EventHandler ColseComplete;
+        public event EventHandler CloseComplete;
 
         public CloseWindow()
         {
@@ -26,13 +26,13 @@ namespace JalnoVik
         private void btnUpgrade_Click(object sender, RoutedEventArgs e)
         {
             IsUpgrade = true;
-            ColseComplete?.Invoke(this, EventArgs.Empty);
+            CloseComplete?.Invoke(this, EventArgs.Empty);
         }
 
         private void btnExit_Click(object sender, RoutedEventArgs e)
         {
             IsUpgrade = false;
-            ColseComplete?.Invoke(this, EventArgs.Empty);
+            CloseComplete?.Invoke(this, EventArgs.Empty);
         }
     }
 }

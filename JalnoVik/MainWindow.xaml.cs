@@ -84,7 +84,7 @@ namespace JalnoVik
             {
                 CloseWindow wind = new CloseWindow();
                 wind.Owner = this;
-                wind.ColseComplete += (sender1, e1) =>
+                wind.CloseComplete += (sender1, e1) =>
                     {
                         if (wind.IsUpgrade)
                         {
