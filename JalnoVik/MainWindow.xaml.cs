@@ -148,7 +148,7 @@ namespace JalnoVik
 
         private bool DownloadFile(string url, string filename)
         {
-            bool isFinsh = true;
+            bool isFinish = true;
             int tmpProgress = 0;
             try
             {
@@ -185,12 +185,12 @@ namespace JalnoVik
             catch (Exception ex)
             {
                 WriteLog(ex);
-                isFinsh = false;
+                isFinish = false;
             }
-            return isFinsh;
+            return isFinish;
         }
 
-        private bool UnZip(string fileToUnZip, string zipedFolder)
+        private bool UnZip(string fileToUnZip, string unzippedFolder)
         {
             bool isSuccess = true;
             if (ShutDownMainProcess())
@@ -200,9 +200,9 @@ namespace JalnoVik
                 {
                     return false;
                 }
-                if (!Directory.Exists(zipedFolder))
+                if (!Directory.Exists(unzippedFolder))
                 {
-                    Directory.CreateDirectory(zipedFolder);
+                    Directory.CreateDirectory(unzippedFolder);
                 }
                 using (TransactionScope ts = new TransactionScope())
                 {
@@ -225,9 +225,9 @@ namespace JalnoVik
                                     if (!string.IsNullOrEmpty(entry.Name) && entry.Name != "JalnoVik.exe" && entry.Name != "ICSharpCode.SharpZipLib.dll")
                                     {
                                         pro += entry.CompressedSize;
-                                        fileName = Path.Combine(zipedFolder, entry.Name);
+                                        fileName = Path.Combine(unzippedFolder, entry.Name);
                                         fileName = fileName.Replace('/', '\\');
-                                        if (!IsInsideFolder(fileName, zipedFolder))
+                                        if (!IsInsideFolder(fileName, unzippedFolder))
                                         {
                                             continue;
                                         }
@@ -331,14 +331,14 @@ namespace JalnoVik
                 }
                 StopService();
                 
-                Process[] myProesses = Process.GetProcesses();
-                for (int i = 0; i < myProesses.Length; i++)
+                Process[] myProcesses = Process.GetProcesses();
+                for (int i = 0; i < myProcesses.Length; i++)
                 {
-                    if (myProesses[i].ProcessName.ToLower() == "obnelixwindowsclient" || myProesses[i].ProcessName.ToLower() == "melremex" || myProesses[i].ProcessName.ToLower() == "ftspinvoiceextractionclient" || myProesses[i].ProcessName.ToLower() == "gallatix" || myProesses[i].ProcessName.ToLower() == "出口退税辅助工具" || myProesses[i].ProcessName.ToLower() == "发票助手1.0(pc版)")
+                    if (myProcesses[i].ProcessName.ToLower() == "obnelixwindowsclient" || myProcesses[i].ProcessName.ToLower() == "melremex" || myProcesses[i].ProcessName.ToLower() == "ftspinvoiceextractionclient" || myProcesses[i].ProcessName.ToLower() == "gallatix" || myProcesses[i].ProcessName.ToLower() == "出口退税辅助工具" || myProcesses[i].ProcessName.ToLower() == "发票助手1.0(pc版)")
                     {
                         try
                         {
-                            myProesses[i].Kill();
+                            myProcesses[i].Kill();
                         }
                         catch (Exception ex)
                         {
@@ -360,8 +360,8 @@ namespace JalnoVik
         private bool IsRun(string processName)
         {
             bool isRun = false;
-            Process[] myProesses = Process.GetProcesses();
-            foreach (Process item in myProesses)
+            Process[] myProcesses = Process.GetProcesses();
+            foreach (Process item in myProcesses)
             {
                 if (processName == item.ProcessName.ToLower())
                 {
@@ -463,10 +463,10 @@ namespace JalnoVik
                 ServiceController service = ServiceController.GetServices().FirstOrDefault(service1 => service1.ServiceName == "InvoiceExtractionService");
                 if (service == null)
                 {
-                    var currentCatelog = AppDomain.CurrentDomain.BaseDirectory;
+                    var currentCatalog = AppDomain.CurrentDomain.BaseDirectory;
                     Process p = null;
                     p = new Process();
-                    p.StartInfo.WorkingDirectory = currentCatelog;
+                    p.StartInfo.WorkingDirectory = currentCatalog;
                     p.StartInfo.FileName = "Install.bat";
                     p.StartInfo.Arguments = string.Format("{0}", 10);
                     p.StartInfo.UseShellExecute = false;
