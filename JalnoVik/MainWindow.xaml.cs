@@ -464,8 +464,7 @@ namespace JalnoVik
                 if (service == null)
                 {
                     var currentCatalog = AppDomain.CurrentDomain.BaseDirectory;
-                    Process p = null;
-                    p = new Process();
+                    Process p = new Process();
                     p.StartInfo.WorkingDirectory = currentCatalog;
                     p.StartInfo.FileName = "Install.bat";
                     p.StartInfo.Arguments = string.Format("{0}", 10);
