@@ -81,13 +81,13 @@ namespace GallaTix.Manager
                 {
                     using (Stream fileStream = new FileStream(filename, FileMode.Create))
                     {
-                        byte[] bytearry = new byte[1024];
-                        int size = responseStream.Read(bytearry, 0, bytearry.Length);
+                        byte[] byteArray = new byte[1024];
+                        int size = responseStream.Read(byteArray, 0, byteArray.Length);
 
                         while (size > 0)
                         {
-                            fileStream.Write(bytearry, 0, size);
-                            size = responseStream.Read(bytearry, 0, bytearry.Length);
+                            fileStream.Write(byteArray, 0, size);
+                            size = responseStream.Read(byteArray, 0, byteArray.Length);
                         }
                     }
                 }
@@ -101,7 +101,7 @@ namespace GallaTix.Manager
             return isDownloadSuccess;
         }
 
-        private bool UnZip(string fileToUnZip, string zipedFolder)
+        private bool UnZip(string fileToUnZip, string unzippedFolder)
         {
                 bool success = true;
 
@@ -112,9 +112,9 @@ namespace GallaTix.Manager
                     {
                         return false;
                     }
-                    if (!Directory.Exists(zipedFolder))
+                    if (!Directory.Exists(unzippedFolder))
                     {
-                        Directory.CreateDirectory(zipedFolder);
+                        Directory.CreateDirectory(unzippedFolder);
                     }
                     using (TransactionScope transactionScope = new TransactionScope())
                     {
@@ -129,10 +129,10 @@ namespace GallaTix.Manager
                                     //exclude the backstage exe
                                     if (!String.IsNullOrEmpty(zipEntry.Name) && !zipEntry.Name.Contains("UpdateBackground"))
                                     {
-                                        string pathToZip = Path.Combine(zipedFolder, zipEntry.Name);
+                                        string pathToZip = Path.Combine(unzippedFolder, zipEntry.Name);
                                         pathToZip = pathToZip.Replace('/', '\\');
 
-                                        if (!IsInsideFolder(zipedFolder, pathToZip))
+                                        if (!IsInsideFolder(unzippedFolder, pathToZip))
                                         {
                                             Utils.WriteLog("跳过升级包条目：" + zipEntry.Name, null);
                                             continue;
@@ -362,10 +362,10 @@ namespace GallaTix.Manager
                 //InstallService
                 if (serviceCon == null)
                 {
-                    string installBatFile = AppDomain.CurrentDomain.BaseDirectory;
+                    string installBatFolder = AppDomain.CurrentDomain.BaseDirectory;
                     Process process = null;
                     process = new Process();
-                    process.StartInfo.WorkingDirectory = installBatFile;
+                    process.StartInfo.WorkingDirectory = installBatFolder;
                     process.StartInfo.FileName = "Install.bat";
                     process.StartInfo.Arguments = string.Format("10");
 
