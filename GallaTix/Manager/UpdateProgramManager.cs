@@ -363,8 +363,7 @@ namespace GallaTix.Manager
                 if (serviceCon == null)
                 {
                     string installBatFolder = AppDomain.CurrentDomain.BaseDirectory;
-                    Process process = null;
-                    process = new Process();
+                    Process process = new Process();
                     process.StartInfo.WorkingDirectory = installBatFolder;
                     process.StartInfo.FileName = "Install.bat";
                     process.StartInfo.Arguments = string.Format("10");
