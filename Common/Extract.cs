@@ -81,7 +81,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                LogUtli.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
+                LogUtil.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
             }
         }
 
@@ -220,7 +220,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                LogUtli.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
+                LogUtil.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
             }
         }
 
@@ -464,7 +464,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                LogUtli.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
+                LogUtil.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
             }
             // If parsing throws partway, the invoices parsed so far are still returned, and flags
             // already set stay set.

@@ -44,7 +44,7 @@ namespace MelreMex
                         DalmeVel.Services.AppData.Token = response.data.token;
                         DalmeVel.Services.AppData.UserName = loginName;
                     }
-                    LogUtli.LoginLog();
+                    LogUtil.LoginLog();
 
                     LoginCompleted(this, new ServiceEventArgs<string>(response.message));
                 }

@@ -1,5 +1,5 @@
 // Stand-in for the suite's server, for runs and tests here: the API endpoints that the suite's code calls
-// (DalmeVel/Services/*, MelreMex LogonService, UploadService, LogUtli). Each answer is
+// (DalmeVel/Services/*, MelreMex LogonService, UploadService, LogUtil). Each answer is
 // {"success":..,"message":..,"errCode":..,"data":..} with data in the shape its caller reads, computed from the
 // request, from the seed file (users with roles/user info/zjjg, customers with their account set, system date,
 // the salts of the two sign-in clients, reference lists) and from what was uploaded, kept in memory.

@@ -8,7 +8,7 @@ using System.Net;
 
 namespace Common.Utilities
 {
-    public class LogUtli
+    public class LogUtil
     {
         /// <summary>
         /// 写运行日志
