@@ -18,7 +18,7 @@ namespace Common
 {
     /// <summary>
     /// Runs the whole extraction from its constructor. Callers read the outcome from isSuccess,
-    /// hasExtractedInvoices, Code, extractInfos and RestultXML, because exceptions are logged
+    /// hasExtractedInvoices, Code, extractInfos and ResultXML, because exceptions are logged
     /// rather than thrown.
     /// </summary>
     public class Extract
@@ -31,7 +31,7 @@ namespace Common
         /// <summary>
         /// XML结果
         /// </summary>
-        public string RestultXML = String.Empty;
+        public string ResultXML = String.Empty;
         /// <summary>
         /// 软件路径信息
         /// </summary>
@@ -117,7 +117,7 @@ namespace Common
                         // later runs see the current disk number and tax office.
                         ReadAreaCode.Single single = new ReadAreaCode.Single(softwarePath.sh, softwarePath.path, softwarePath.extension);
                         //开始解析发票
-                        RestultXML = single.ReadJS(startDateAndEndDate);
+                        ResultXML = single.ReadJS(startDateAndEndDate);
                         softwarePath.skpbh = single.JspBh;
                         softwarePath.swjgdm = single.swjgdm;
                         softwarePath.swjgmc = single.swjgmc;
@@ -128,12 +128,12 @@ namespace Common
                     }
                     else
                     {
-                        // With an empty path nothing is read. RestultXML stays empty and Process
+                        // With an empty path nothing is read. ResultXML stays empty and Process
                         // stops at the empty check below.
                         if (!string.IsNullOrEmpty(softwarePath.path))
                         {
                             ReadAreaCode.Single single = new ReadAreaCode.Single(softwarePath.sh, softwarePath.path, softwarePath.extension);
-                            RestultXML = single.ExtractionJS(startDateAndEndDate);
+                            ResultXML = single.ExtractionJS(startDateAndEndDate);
                         }
                     }
                 }
@@ -163,7 +163,7 @@ namespace Common
                             string path = AppDomain.CurrentDomain.BaseDirectory + "\\" + softwarePath.sh + ".xml";
                             if (readResult > 0 && File.Exists(path))
                             {
-                                RestultXML = File.ReadAllText(path, Encoding.GetEncoding("gb2312"));
+                                ResultXML = File.ReadAllText(path, Encoding.GetEncoding("gb2312"));
                             }
                             else
                             {
@@ -183,14 +183,14 @@ namespace Common
                         if (!string.IsNullOrEmpty(softwarePath.path) && !AppData.IsKprjOpened)
                         {
                             Property current = new Property(softwarePath.sh, softwarePath.path, softwarePath.extension);
-                            RestultXML = current.ExtractionBW(startDateAndEndDate);
+                            ResultXML = current.ExtractionBW(startDateAndEndDate);
                         }
                     }
                 }
                 #endregion
                 // An empty result means nothing was read. No invoices are parsed, counted or
                 // saved, and hasExtractedInvoices keeps its false default.
-                if (string.IsNullOrEmpty(RestultXML))
+                if (string.IsNullOrEmpty(ResultXML))
                 {
                     return;
                 }
@@ -278,7 +278,7 @@ namespace Common
                 XmlDocument xmldoc = new XmlDocument();
                 // Line feeds, tabs and carriage returns are removed from the whole text, including
                 // inside values, before parsing.
-                xmldoc.LoadXml(RestultXML.Replace("\n", "").Replace("\t", "").Replace("\r", ""));
+                xmldoc.LoadXml(ResultXML.Replace("\n", "").Replace("\t", "").Replace("\r", ""));
                 XmlNode Response = xmldoc.SelectSingleNode("response");
                 // The response is read by position only. Child 0 holds the code at index 0 and the
                 // stock at index 2, and child 1 holds the invoice nodes.
@@ -457,7 +457,7 @@ namespace Common
                     if (code == "-1")
                     {
                         Util.WriteLog("提取失败，税号" + softwarePath.sh);
-                        Util.WriteLog(RestultXML);
+                        Util.WriteLog(ResultXML);
                     }
                 }
 
