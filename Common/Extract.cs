@@ -420,21 +420,21 @@ namespace Common
                                         //生成发票中的明细
                                         foreach (XmlNode item in invoiceSubNode[invoiceSubNode.Count - 1])
                                         {
-                                            var detaiList = item.ChildNodes;
+                                            var detailList = item.ChildNodes;
                                             // A detail node with exactly 14 children is one line.
                                             // With more than 14, each child from index 14 on is a
                                             // line of its own and the first 14 are skipped. Nodes
                                             // with fewer than 14 children are dropped.
-                                            if (detaiList.Count == 14)
+                                            if (detailList.Count == 14)
                                             {
-                                                var result = GetInvoiceDetail(detaiList, invoiceInfo);
+                                                var result = GetInvoiceDetail(detailList, invoiceInfo);
                                                 invoiceInfo.invoiceList.Add(result);
                                             }
-                                            else if (detaiList.Count > 14)
+                                            else if (detailList.Count > 14)
                                             {
-                                                for (int i = 14; i < detaiList.Count; i++)
+                                                for (int i = 14; i < detailList.Count; i++)
                                                 {
-                                                    var result = GetInvoiceDetail(detaiList[i].ChildNodes, invoiceInfo);
+                                                    var result = GetInvoiceDetail(detailList[i].ChildNodes, invoiceInfo);
                                                     invoiceInfo.invoiceList.Add(result);
                                                 }
                                             }
@@ -498,9 +498,9 @@ namespace Common
         /// <summary>
         /// 发票明细取得
         /// </summary>
-        /// <param name="detaiList"></param>
+        /// <param name="detailList"></param>
         /// <returns>发票明细</returns>
-        private InvoiceDetailInfo GetInvoiceDetail(XmlNodeList detaiList, InvoiceInfo invoice)
+        private InvoiceDetailInfo GetInvoiceDetail(XmlNodeList detailList, InvoiceInfo invoice)
         {
             // The detail fields are taken by fixed position. Quantity and unit price of "0" are
             // stored as empty.
@@ -508,20 +508,20 @@ namespace Common
             {
                 invoiceId = invoice.Id,
                 id = Guid.NewGuid().ToString(),
-                spbm = detaiList[0].InnerText,
-                spmc = detaiList[1].InnerText,
-                spgg = detaiList[2].InnerText,
-                spdw = detaiList[3].InnerText,
-                spsm = detaiList[4].InnerText,
-                spsl = detaiList[5].InnerText == "0" ? "" : detaiList[5].InnerText,
-                spslv = detaiList[6].InnerText,
-                spje = detaiList[7].InnerText,
-                spse = detaiList[8].InnerText,
-                spdj = detaiList[9].InnerText == "0" ? "" : detaiList[9].InnerText,
-                hsjbj = detaiList[10].InnerText,
-                zkhbj = detaiList[11].InnerText,
-                flbm = detaiList[12].InnerText,
-                fpmxxh = detaiList[13].InnerText,
+                spbm = detailList[0].InnerText,
+                spmc = detailList[1].InnerText,
+                spgg = detailList[2].InnerText,
+                spdw = detailList[3].InnerText,
+                spsm = detailList[4].InnerText,
+                spsl = detailList[5].InnerText == "0" ? "" : detailList[5].InnerText,
+                spslv = detailList[6].InnerText,
+                spje = detailList[7].InnerText,
+                spse = detailList[8].InnerText,
+                spdj = detailList[9].InnerText == "0" ? "" : detailList[9].InnerText,
+                hsjbj = detailList[10].InnerText,
+                zkhbj = detailList[11].InnerText,
+                flbm = detailList[12].InnerText,
+                fpmxxh = detailList[13].InnerText,
             };
         }
 
