@@ -194,8 +194,7 @@ namespace Common
                 {
                     return;
                 }
-                List<InvoiceInfo> invoiceInfos = new List<InvoiceInfo>();
-                invoiceInfos = InvoiceResultParser();
+                List<InvoiceInfo> invoiceInfos = InvoiceResultParser();
                 hasExtractedInvoices = invoiceInfos.Count > 0;
                 #region 增加提取统计数据 
                 foreach (InvoiceInfo invoice in invoiceInfos)
