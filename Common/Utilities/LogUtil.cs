@@ -44,21 +44,21 @@ namespace Common.Utilities
         {
             LogRecordService service = new LogRecordService();
             string messageJson = string.Empty;
-            string jspVerison = string.Empty;
+            string skpVersion = string.Empty;
             try
             {
-                var dizhiLoadPath = Util.GetSkpPath();
-                if (!string.IsNullOrEmpty(dizhiLoadPath))
+                var skpPath = Util.GetSkpPath();
+                if (!string.IsNullOrEmpty(skpPath))
                 {
                     // skpversion is the product version of kp.exe under the path from
                     // Util.GetSkpPath, and stays empty when that path is empty.
-                    jspVerison = FileVersionInfo.GetVersionInfo(dizhiLoadPath + "\\kp.exe").ProductVersion;
+                    skpVersion = FileVersionInfo.GetVersionInfo(skpPath + "\\kp.exe").ProductVersion;
                 }
                 LoginLogInfo loginLogInfo = new LoginLogInfo
                 {
                     appversion = FileVersionInfo.GetVersionInfo(AppDomain.CurrentDomain.BaseDirectory + "\\ObnelixWindowsClient.exe").ProductVersion,
                     jspversion = Util.GetJspVersion(),
-                    skpversion = jspVerison,
+                    skpversion = skpVersion,
                     pcname = Dns.GetHostName(),
                     mac = ComputerInformationHelper.GetMacAddress(),
                 };
