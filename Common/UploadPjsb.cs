@@ -28,11 +28,11 @@ namespace Common
             foreach (var item in pjsbInfos)
             {
                 var uploadService = new UploadService();
-                var uploadResult1 = uploadService.UploadPjsbFile(item);
+                var fileUploaded = uploadService.UploadPjsbFile(item);
                 // Once true, the result is kept, but the remaining files are still uploaded.
                 if (!uploadResult)
                 {
-                    uploadResult = uploadResult1;
+                    uploadResult = fileUploaded;
                 }
             }
         }
