@@ -333,14 +333,14 @@ namespace MelreMex.Sqlite
             int EndMonth = DateTime.Now.Month;
 
             // AddMonths(-2) rolls the year back when the current month is January or February.
-            int startYeay = DateTime.Now.AddMonths(-2).Year;
+            int startYear = DateTime.Now.AddMonths(-2).Year;
             int startMonth = DateTime.Now.AddMonths(-2).Month;
 
             string StartDate = string.Empty;
             string EndDate = string.Empty;
             try
             {
-                StartDate = new DateTime(startYeay, startMonth, 1).ToString("yyyy-MM-dd");
+                StartDate = new DateTime(startYear, startMonth, 1).ToString("yyyy-MM-dd");
 
                 // DaysInMonth gives the true month end, including 29 February in leap years.
                 EndDate = new DateTime(EndYear, EndMonth, DateTime.DaysInMonth(EndYear, EndMonth)).ToString("yyyy-MM-dd");
@@ -348,7 +348,7 @@ namespace MelreMex.Sqlite
             catch (Exception ex)
             {
                 Util.WriteLog(ex.Message + ex.StackTrace);
-                StartDate = new DateTime(startYeay, startMonth, 1).ToString("yyyy/MM/dd");
+                StartDate = new DateTime(startYear, startMonth, 1).ToString("yyyy/MM/dd");
                 EndDate = new DateTime(EndYear, EndMonth, DateTime.DaysInMonth(EndYear, EndMonth)).ToString("yyyy/MM/dd");
             }
 
@@ -409,36 +409,36 @@ namespace MelreMex.Sqlite
                     case KPRJLX.JSP:
                         try
                         {
-                            StartDate = new DateTime(startYeay, startMonth, 1).ToString("yyyy-MM-dd");
+                            StartDate = new DateTime(startYear, startMonth, 1).ToString("yyyy-MM-dd");
                             EndDate = new DateTime(EndYear, EndMonth, DateTime.DaysInMonth(EndYear, EndMonth)).ToString("yyyy-MM-dd");
                         }
                         catch
                         {
-                            StartDate = new DateTime(startYeay, startMonth, 1).ToString("yyyy/MM/dd");
+                            StartDate = new DateTime(startYear, startMonth, 1).ToString("yyyy/MM/dd");
                             EndDate = new DateTime(EndYear, EndMonth, DateTime.DaysInMonth(EndYear, EndMonth)).ToString("yyyy/MM/dd");
                         }
                         break;
                     case KPRJLX.SKP:
                         try
                         {
-                            StartDate = new DateTime(startYeay, startMonth, 1).ToString("yyyy/MM/dd");
+                            StartDate = new DateTime(startYear, startMonth, 1).ToString("yyyy/MM/dd");
                             EndDate = new DateTime(EndYear, EndMonth, DateTime.DaysInMonth(EndYear, EndMonth)).ToString("yyyy/MM/dd");
                         }
                         catch
                         {
-                            StartDate = new DateTime(startYeay, startMonth, 1).ToString("yyyy-MM-dd");
+                            StartDate = new DateTime(startYear, startMonth, 1).ToString("yyyy-MM-dd");
                             EndDate = new DateTime(EndYear, EndMonth, DateTime.DaysInMonth(EndYear, EndMonth)).ToString("yyyy-MM-dd");
                         }
                         break;
                     default:
                         try
                         {
-                            StartDate = new DateTime(startYeay, startMonth, 1).ToString("yyyy-MM-dd");
+                            StartDate = new DateTime(startYear, startMonth, 1).ToString("yyyy-MM-dd");
                             EndDate = new DateTime(EndYear, EndMonth, DateTime.DaysInMonth(EndYear, EndMonth)).ToString("yyyy-MM-dd");
                         }
                         catch
                         {
-                            StartDate = new DateTime(startYeay, startMonth, 1).ToString("yyyy/MM/dd");
+                            StartDate = new DateTime(startYear, startMonth, 1).ToString("yyyy/MM/dd");
                             EndDate = new DateTime(EndYear, EndMonth, DateTime.DaysInMonth(EndYear, EndMonth)).ToString("yyyy/MM/dd");
                         }
                         break;
