@@ -10,9 +10,9 @@ namespace MelreMex.Sqlite {
         int Update(SoftwarePathInfo softwarePathInfo);
 
         /// <summary>
-        /// Device ID and port come back together in one tuple, keyed by nsrbsh.
+        /// Device ID and port come back together in one tuple, keyed by nsrsbh.
         /// </summary>
-        Tuple<string, int> GetDeviceIDAndPort(string nsrbsh);
+        Tuple<string, int> GetDeviceIDAndPort(string nsrsbh);
 
     }
 }

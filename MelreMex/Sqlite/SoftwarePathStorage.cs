@@ -144,17 +144,17 @@ namespace MelreMex.Sqlite
         /// 从混合版开票软件中检测与报税登录机构没有匹配的税控盘版数据源
         /// </summary>
         /// <returns></returns>
-        public Tuple<string,int> GetDeviceIDAndPort(String nsrbsh)
+        public Tuple<string,int> GetDeviceIDAndPort(String nsrsbh)
         {
             int port = 0;
             string deviceID = string.Empty;
             //本方法是特殊数据库，获取成功，则为混合版开票软件
             //获取报税登录设备id并存入
             //企业税号存入数据库是Base64编码格式，匹配查询时需要Base64编码
-            nsrbsh = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(nsrbsh));
-            string sqlCmd = "select devid,portno from usbkeytb where qysh=@nsrbsh;";
+            nsrsbh = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(nsrsbh));
+            string sqlCmd = "select devid,portno from usbkeytb where qysh=@nsrsbh;";
             MySqlParameter[] paras = new MySqlParameter[] { 
-                    new MySqlParameter("nsrbsh",nsrbsh)
+                    new MySqlParameter("nsrsbh",nsrsbh)
                 };
  
             DataTable table = MySQLHelper.ExecuteQuery(sqlCmd, paras);
