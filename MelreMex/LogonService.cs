@@ -74,18 +74,18 @@ namespace MelreMex
         /// <param name="password">密码</param>
         public void Logon(string loginName, string password)
         {
-            HttpClientManager httpURLConnection = new HttpClientManager();
-            httpURLConnection.HttpClientDelegate = this;
-            httpURLConnection.TagId = LOGIN_ASYNC_TAG;
+            HttpClientManager httpClientManager = new HttpClientManager();
+            httpClientManager.HttpClientDelegate = this;
+            httpClientManager.TagId = LOGIN_ASYNC_TAG;
             this.loginName = loginName;
             this.password = password;
 
-            string part2 = Util.GetMd5Hash("[cysalia]" + password);
-            string value = "ciphertext=" + Util.GetMd5Hash(loginName + "[cysalia]" + part2) + "&channel=CHANNEL_SAP_WINDOWS_ENTERPRISE";
+            string passwordHash = Util.GetMd5Hash("[cysalia]" + password);
+            string value = "ciphertext=" + Util.GetMd5Hash(loginName + "[cysalia]" + passwordHash) + "&channel=CHANNEL_SAP_WINDOWS_ENTERPRISE";
             NameValueCollection param = new NameValueCollection();
-            param.Add("ciphertext", Util.GetMd5Hash(loginName + "[cysalia]" + part2));
+            param.Add("ciphertext", Util.GetMd5Hash(loginName + "[cysalia]" + passwordHash));
             param.Add("channel", "CHANNEL_SAP_WINDOWS_ENTERPRISE");
-            httpURLConnection.CreateHttpClientForResponse(new Uri(AppData.BaseUrl + API_LOGIN_ASYNC_TAG), HttpClientOperation.UploadValueAsync, value, param, null, null, false);
+            httpClientManager.CreateHttpClientForResponse(new Uri(AppData.BaseUrl + API_LOGIN_ASYNC_TAG), HttpClientOperation.UploadValueAsync, value, param, null, null, false);
         }
 
         static void Service_IsInsertLogRecordSuccess(object sender, ServiceEventArgs<bool> e)
