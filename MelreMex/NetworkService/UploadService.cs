@@ -532,36 +532,36 @@ namespace MelreMex.NetworkService
 
                 invoiceRequest.mxList = new List<InvoiceDetailRequest>();
                 int sortNo = 0;
-                foreach (var dic in i.invoiceList)
+                foreach (var detail in i.invoiceList)
                 {
                     // Summary rows for the original total and the discount total are dropped.
                     // sortNo counts only the kept lines, so it stays 1, 2, 3 with no gaps.
-                    if (dic.spmc == "原价合计" || dic.spmc == "折扣额合计")
+                    if (detail.spmc == "原价合计" || detail.spmc == "折扣额合计")
                         continue;
                     sortNo++;
-                    var headGoodsRequest = new InvoiceDetailRequest();
-                    headGoodsRequest.ztChxxId = "";
-                    headGoodsRequest.name = dic.spmc;
-                    headGoodsRequest.chMc = "";
-                    headGoodsRequest.jldw = dic.spdw;
-                    headGoodsRequest.dj = dic.spdj;
-                    headGoodsRequest.num = dic.spsl;
-                    headGoodsRequest.je = dic.spje;
-                    headGoodsRequest.sl = dic.spslv;
-                    headGoodsRequest.se = dic.spse;
-                    headGoodsRequest.sortNo = sortNo.ToString();
-                    headGoodsRequest.ggxh = dic.spgg;
-                    headGoodsRequest.ssflCode = dic.flbm;
-                    headGoodsRequest.ssflVersion = "";
-                    invoiceRequest.mxList.Add(headGoodsRequest);
+                    var detailRequest = new InvoiceDetailRequest();
+                    detailRequest.ztChxxId = "";
+                    detailRequest.name = detail.spmc;
+                    detailRequest.chMc = "";
+                    detailRequest.jldw = detail.spdw;
+                    detailRequest.dj = detail.spdj;
+                    detailRequest.num = detail.spsl;
+                    detailRequest.je = detail.spje;
+                    detailRequest.sl = detail.spslv;
+                    detailRequest.se = detail.spse;
+                    detailRequest.sortNo = sortNo.ToString();
+                    detailRequest.ggxh = detail.spgg;
+                    detailRequest.ssflCode = detail.flbm;
+                    detailRequest.ssflVersion = "";
+                    invoiceRequest.mxList.Add(detailRequest);
                 }
-                var tuple = new InvoiceKey
+                var invoiceKey = new InvoiceKey
                 {
                     fphm = i.fphm,
                     fpdm = i.fpdm,
                     xfsh = i.xfsh
                 };
-                invoiceKeys.Add(tuple);
+                invoiceKeys.Add(invoiceKey);
                 lstInvoice.Add(invoiceRequest);
             }
             return lstInvoice;
