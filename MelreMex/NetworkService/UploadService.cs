@@ -50,22 +50,22 @@ namespace MelreMex.NetworkService
 
 
         /// <summary>
-        /// The API_ UPLOA d_ APSJ_ TAG.
+        /// The receipt upload API.
         /// </summary>
         private const string API_UPLOAD_PJSB_TAG = "sap/djxx/pjsb/savepjsb";
         /// <summary>
-        /// The UPLOA d_ APSJ_ TAG.
+        /// The receipt upload tag.
         /// </summary>
         private const string UPLOAD_PJSB_TAG = "savepjsb";
 
 
         /// <summary>
-        /// The API_ UPLOA d_ APSJ_ FILE_ TAG.
+        /// The receipt file upload API.
         /// </summary>
         private const string API_UPLOAD_PJSB_FILE_TAG = "sdp/wjxx/wjgl/upload";
 
         /// <summary>
-        /// The UPLOA d_ APSJ_ FIL e_ TAG.
+        /// The receipt file upload tag.
         /// </summary>
         private const string UPLOAD_PJSB_FILE_TAG = "upload";
   
