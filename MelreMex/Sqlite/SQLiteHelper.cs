@@ -289,9 +289,9 @@ namespace MelreMex.Sqlite
                     {
                         //数据库表中不存在的字段进行追加
                         StringBuilder sbCmd = new StringBuilder(10000);
-                        foreach (string clone in columns)
+                        foreach (string column in columns)
                         {
-                            sbCmd.Append("ALTER TABLE " + table + " ADD COLUMN '" + clone + "' TEXT NULL;");
+                            sbCmd.Append("ALTER TABLE " + table + " ADD COLUMN '" + column + "' TEXT NULL;");
                         }
 
                         SQLiteConnection connAdd = null;
