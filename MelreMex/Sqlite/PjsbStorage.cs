@@ -249,7 +249,7 @@ namespace MelreMex.Sqlite
         {
             // Every column is overwritten, so the caller must pass a fully populated record. The
             // match is on Id, including any part that the readers trim off.
-            string getCmd = "update pjsb set smjbh=@smjbh,smybhmc=@smybhmc,sczt=@sczt,fileId=@fileId,imagepath=@imagepath,filename=@filename,smdate=@smdate,createdate=@createdate,uploaddate=@uploaddate where Id=@Id;";
+            string updateCmd = "update pjsb set smjbh=@smjbh,smybhmc=@smybhmc,sczt=@sczt,fileId=@fileId,imagepath=@imagepath,filename=@filename,smdate=@smdate,createdate=@createdate,uploaddate=@uploaddate where Id=@Id;";
             SQLiteParameter[] paras = new SQLiteParameter[] { 
                 new SQLiteParameter("@Id",pjsbInfo.Id),
                 new SQLiteParameter("@smjbh",pjsbInfo.smjbh),
@@ -262,7 +262,7 @@ namespace MelreMex.Sqlite
                 new SQLiteParameter("@createdate",pjsbInfo.createdate),
                 new SQLiteParameter("@uploaddate",pjsbInfo.uploaddate)
             };
-            return SQLiteHelper.ExecuteNonQuery(getCmd, paras);
+            return SQLiteHelper.ExecuteNonQuery(updateCmd, paras);
         }
 
         /// <summary>
