@@ -149,7 +149,7 @@ namespace MelreMex.Sqlite
                         cmd.CommandText = @"delete from invoice_details where invoice_id in(select id from invoices where ltrim(fphm,'f0') = @fphm and fpdm = @fpdm);
                                                 delete from invoices where ltrim(fphm,'f0') = @fphm and fpdm = @fpdm;";
                         SQLiteParameter[] ps ={
-                                                  new SQLiteParameter("@fphm",Convert.ToInt32(invoice.fphm)+""??""),
+                                                  new SQLiteParameter("@fphm",Convert.ToInt32(invoice.fphm)+""),
                                                   new SQLiteParameter("@fpdm",invoice.fpdm)
                                               };
                         cmd.Parameters.AddRange(ps);
