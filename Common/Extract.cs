@@ -480,7 +480,7 @@ namespace Common
             if (AppData.Token == null)
             {
                 var logonService = new LogonService();
-                logonService.LoginCompleted += (sender1, e1) =>
+                logonService.LoginCompleted += (sender, e) =>
                 {
                     UploadService uploadService = new UploadService();
                     uploadService.UploadLastExtractionTime(softwarePath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), fpkcInfo, false);
