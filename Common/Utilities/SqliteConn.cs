@@ -28,8 +28,7 @@ namespace Common.Utilities
 		/// <returns></returns>
 		public static SQLiteConnection CreateConn()
 		{
-			string DbPath;
-			DbPath = "\\Ftsp.db";
+			string DbPath = "\\Ftsp.db";
 			SQLiteConnection dbConnection = new SQLiteConnection();
 			try
 			{
