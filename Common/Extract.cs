@@ -18,7 +18,7 @@ namespace Common
 {
     /// <summary>
     /// Runs the whole extraction from its constructor. Callers read the outcome from isSuccess,
-    /// hasExtractedInvoices, Code, extractInfos and RestultXML, because exceptions are logged
+    /// hasExtractedInvoices, Code, extractInfos and ResultXML, because exceptions are logged
     /// rather than thrown.
     /// </summary>
     public class Extract
@@ -31,7 +31,7 @@ namespace Common
         /// <summary>
         /// XML结果
         /// </summary>
-        public string RestultXML = String.Empty;
+        public string ResultXML = String.Empty;
         /// <summary>
         /// 软件路径信息
         /// </summary>
@@ -81,7 +81,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                LogUtli.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
+                LogUtil.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
             }
         }
 
@@ -117,7 +117,7 @@ namespace Common
                         // later runs see the current disk number and tax office.
                         ReadAreaCode.Single single = new ReadAreaCode.Single(softwarePath.sh, softwarePath.path, softwarePath.extension);
                         //开始解析发票
-                        RestultXML = single.ReadJS(startDateAndEndDate);
+                        ResultXML = single.ReadJS(startDateAndEndDate);
                         softwarePath.skpbh = single.JspBh;
                         softwarePath.swjgdm = single.swjgdm;
                         softwarePath.swjgmc = single.swjgmc;
@@ -128,12 +128,12 @@ namespace Common
                     }
                     else
                     {
-                        // With an empty path nothing is read. RestultXML stays empty and Process
+                        // With an empty path nothing is read. ResultXML stays empty and Process
                         // stops at the empty check below.
                         if (!string.IsNullOrEmpty(softwarePath.path))
                         {
                             ReadAreaCode.Single single = new ReadAreaCode.Single(softwarePath.sh, softwarePath.path, softwarePath.extension);
-                            RestultXML = single.ExtractionJS(startDateAndEndDate);
+                            ResultXML = single.ExtractionJS(startDateAndEndDate);
                         }
                     }
                 }
@@ -163,7 +163,7 @@ namespace Common
                             string path = AppDomain.CurrentDomain.BaseDirectory + "\\" + softwarePath.sh + ".xml";
                             if (readResult > 0 && File.Exists(path))
                             {
-                                RestultXML = File.ReadAllText(path, Encoding.GetEncoding("gb2312"));
+                                ResultXML = File.ReadAllText(path, Encoding.GetEncoding("gb2312"));
                             }
                             else
                             {
@@ -183,19 +183,18 @@ namespace Common
                         if (!string.IsNullOrEmpty(softwarePath.path) && !AppData.IsKprjOpened)
                         {
                             Property current = new Property(softwarePath.sh, softwarePath.path, softwarePath.extension);
-                            RestultXML = current.ExtractionBW(startDateAndEndDate);
+                            ResultXML = current.ExtractionBW(startDateAndEndDate);
                         }
                     }
                 }
                 #endregion
                 // An empty result means nothing was read. No invoices are parsed, counted or
                 // saved, and hasExtractedInvoices keeps its false default.
-                if (string.IsNullOrEmpty(RestultXML))
+                if (string.IsNullOrEmpty(ResultXML))
                 {
                     return;
                 }
-                List<InvoiceInfo> invoiceInfos = new List<InvoiceInfo>();
-                invoiceInfos = InvoiceResultParser();
+                List<InvoiceInfo> invoiceInfos = InvoiceResultParser();
                 hasExtractedInvoices = invoiceInfos.Count > 0;
                 #region 增加提取统计数据 
                 foreach (InvoiceInfo invoice in invoiceInfos)
@@ -220,7 +219,7 @@ namespace Common
             }
             catch (Exception ex)
             {
-                LogUtli.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
+                LogUtil.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
             }
         }
 
@@ -278,7 +277,7 @@ namespace Common
                 XmlDocument xmldoc = new XmlDocument();
                 // Line feeds, tabs and carriage returns are removed from the whole text, including
                 // inside values, before parsing.
-                xmldoc.LoadXml(RestultXML.Replace("\n", "").Replace("\t", "").Replace("\r", ""));
+                xmldoc.LoadXml(ResultXML.Replace("\n", "").Replace("\t", "").Replace("\r", ""));
                 XmlNode Response = xmldoc.SelectSingleNode("response");
                 // The response is read by position only. Child 0 holds the code at index 0 and the
                 // stock at index 2, and child 1 holds the invoice nodes.
@@ -420,21 +419,21 @@ namespace Common
                                         //生成发票中的明细
                                         foreach (XmlNode item in invoiceSubNode[invoiceSubNode.Count - 1])
                                         {
-                                            var detaiList = item.ChildNodes;
+                                            var detailList = item.ChildNodes;
                                             // A detail node with exactly 14 children is one line.
                                             // With more than 14, each child from index 14 on is a
                                             // line of its own and the first 14 are skipped. Nodes
                                             // with fewer than 14 children are dropped.
-                                            if (detaiList.Count == 14)
+                                            if (detailList.Count == 14)
                                             {
-                                                var result = GetInvoiceDetail(detaiList, invoiceInfo);
+                                                var result = GetInvoiceDetail(detailList, invoiceInfo);
                                                 invoiceInfo.invoiceList.Add(result);
                                             }
-                                            else if (detaiList.Count > 14)
+                                            else if (detailList.Count > 14)
                                             {
-                                                for (int i = 14; i < detaiList.Count; i++)
+                                                for (int i = 14; i < detailList.Count; i++)
                                                 {
-                                                    var result = GetInvoiceDetail(detaiList[i].ChildNodes, invoiceInfo);
+                                                    var result = GetInvoiceDetail(detailList[i].ChildNodes, invoiceInfo);
                                                     invoiceInfo.invoiceList.Add(result);
                                                 }
                                             }
@@ -457,14 +456,14 @@ namespace Common
                     if (code == "-1")
                     {
                         Util.WriteLog("提取失败，税号" + softwarePath.sh);
-                        Util.WriteLog(RestultXML);
+                        Util.WriteLog(ResultXML);
                     }
                 }
 
             }
             catch (Exception ex)
             {
-                LogUtli.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
+                LogUtil.WriteLog(LogLevel.ERROR, ex.Message + ex.StackTrace.ToString());
             }
             // If parsing throws partway, the invoices parsed so far are still returned, and flags
             // already set stay set.
@@ -481,7 +480,7 @@ namespace Common
             if (AppData.Token == null)
             {
                 var logonService = new LogonService();
-                logonService.LoginCompleted += (sender1, e1) =>
+                logonService.LoginCompleted += (sender, e) =>
                 {
                     UploadService uploadService = new UploadService();
                     uploadService.UploadLastExtractionTime(softwarePath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), fpkcInfo, false);
@@ -498,9 +497,9 @@ namespace Common
         /// <summary>
         /// 发票明细取得
         /// </summary>
-        /// <param name="detaiList"></param>
+        /// <param name="detailList"></param>
         /// <returns>发票明细</returns>
-        private InvoiceDetailInfo GetInvoiceDetail(XmlNodeList detaiList, InvoiceInfo invoice)
+        private InvoiceDetailInfo GetInvoiceDetail(XmlNodeList detailList, InvoiceInfo invoice)
         {
             // The detail fields are taken by fixed position. Quantity and unit price of "0" are
             // stored as empty.
@@ -508,20 +507,20 @@ namespace Common
             {
                 invoiceId = invoice.Id,
                 id = Guid.NewGuid().ToString(),
-                spbm = detaiList[0].InnerText,
-                spmc = detaiList[1].InnerText,
-                spgg = detaiList[2].InnerText,
-                spdw = detaiList[3].InnerText,
-                spsm = detaiList[4].InnerText,
-                spsl = detaiList[5].InnerText == "0" ? "" : detaiList[5].InnerText,
-                spslv = detaiList[6].InnerText,
-                spje = detaiList[7].InnerText,
-                spse = detaiList[8].InnerText,
-                spdj = detaiList[9].InnerText == "0" ? "" : detaiList[9].InnerText,
-                hsjbj = detaiList[10].InnerText,
-                zkhbj = detaiList[11].InnerText,
-                flbm = detaiList[12].InnerText,
-                fpmxxh = detaiList[13].InnerText,
+                spbm = detailList[0].InnerText,
+                spmc = detailList[1].InnerText,
+                spgg = detailList[2].InnerText,
+                spdw = detailList[3].InnerText,
+                spsm = detailList[4].InnerText,
+                spsl = detailList[5].InnerText == "0" ? "" : detailList[5].InnerText,
+                spslv = detailList[6].InnerText,
+                spje = detailList[7].InnerText,
+                spse = detailList[8].InnerText,
+                spdj = detailList[9].InnerText == "0" ? "" : detailList[9].InnerText,
+                hsjbj = detailList[10].InnerText,
+                zkhbj = detailList[11].InnerText,
+                flbm = detailList[12].InnerText,
+                fpmxxh = detailList[13].InnerText,
             };
         }
 
