@@ -152,9 +152,9 @@ namespace MelreMex.Sqlite
             //获取报税登录设备id并存入
             //企业税号存入数据库是Base64编码格式，匹配查询时需要Base64编码
             nsrsbh = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(nsrsbh));
-            string sqlCmd = "select devid,portno from usbkeytb where qysh=@nsrsbh;";
+            string sqlCmd = "select devid,portno from usbkeytb where qysh=@nsrbsh;";
             MySqlParameter[] paras = new MySqlParameter[] { 
-                    new MySqlParameter("nsrsbh",nsrsbh)
+                    new MySqlParameter("nsrbsh",nsrsbh)
                 };
  
             DataTable table = MySQLHelper.ExecuteQuery(sqlCmd, paras);
