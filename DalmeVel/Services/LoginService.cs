@@ -28,7 +28,7 @@ namespace DalmeVel.Services
         private const string LOG_LOGIN_ASYNC_TAG = " LoginAsync + sdp/yhxx/yhgl/userauthentication ";
         private const string LOG_LOGIN_FISCAL_ASYNC_TAG = " LoginFiscalAsync + sdp/yhxx/yhgl/userauthentication ";
         private const string LOG_GET_USER_RULE_TAG = " GetUserRoleAsync + /sdp/yhxx/yhgl/getuserrole ";
-        private const string LOG_GET_SYSTETIME_TAG = " GetSystemDateAsync + /sdp/stxx/jcxx/getsystemtime ";
+        private const string LOG_GET_SYSTEM_TIME_TAG = " GetSystemDateAsync + /sdp/stxx/jcxx/getsystemtime ";
         private const string LOG_GET_USER_NAME_TAG = " GetUserNameAsync + sdp/yhxx/yhgl/findbaseuserinfo ";
         private const string LOG_GET_USER_INFO_TAG = " GetUserInfoAsync + sdp/yhxx/yhgl/findbaseuserinfo ";
         private const string LOG_CHANGE_PASSWORD_TAG = " ChangePasswordAsync + sdp/jcgl/yhgl/resetpwd ";
@@ -42,7 +42,7 @@ namespace DalmeVel.Services
         private const string LOGIN_INIT_ASYNC_TAG = "userauthentication_init";
         private const string LOGIN_FISCAL_ASYNC_TAG = "userauthentication_fiscal";
         private const string GET_USER_RULE_TAG = "getuserrole";
-        private const string GET_SYSTETIME_TAG = "getsystemtime";
+        private const string GET_SYSTEM_TIME_TAG = "getsystemtime";
         private const string GET_USER_NAME_TAG = "findbaseuserinfo";
         private const string GET_USER_INFO_TAG = "findbaseuserinfo_full";
         private const string CHANGE_PASSWORD_TAG = "resetpwd";
@@ -59,7 +59,7 @@ namespace DalmeVel.Services
         private const string API_LOGIN_ASYNC_TAG = "sdp/yhxx/yhgl/userauthentication";
         private const string API_LOGIN_INIT_ASYNC_TAG = "sdp/yhxx/yhgl/userauthentication";
         private const string API_GET_USER_RULE_TAG = "sdp/yhxx/yhgl/getuserrole";
-        private const string API_GET_SYSTETIME_TAG = "sdp/stxx/jcxx/getsystemtime";
+        private const string API_GET_SYSTEM_TIME_TAG = "sdp/stxx/jcxx/getsystemtime";
         private const string API_GET_USER_NAME_TAG = "sdp/yhxx/yhgl/findbaseuserinfo";
         private const string API_CHANGE_PASSWORD_TAG = "sdp/jcgl/yhgl/resetpwd";
         //初创企业增加自然人企业主登陆获取客户名称增加的变量
@@ -245,10 +245,10 @@ namespace DalmeVel.Services
                         else
                         {
                             //用户操作记录
-                            LogRecordService inserLogRecord = new LogRecordService();
-                            inserLogRecord.InsertLogRecordRequest(LogRecordTypeCode.LoginCode, "");
+                            LogRecordService logRecordService = new LogRecordService();
+                            logRecordService.InsertLogRecordRequest(LogRecordTypeCode.LoginCode, "");
 
-                            inserLogRecord.InsertNetworkRecordRequest();
+                            logRecordService.InsertNetworkRecordRequest();
                             DALSQLiteFactory.Instance.CreateLogRecordStorageInstance().DeleteLogRecord();
                         }
 
@@ -305,9 +305,9 @@ namespace DalmeVel.Services
                             tagRole.CreateHttpClientForResponse(url2, HttpClientOperation.DownloadStringAsync, null, null, null, true);
 
                             //用户操作记录
-                            LogRecordService inserLogRecord = new LogRecordService();
-                            inserLogRecord.InsertLogRecordRequest(LogRecordTypeCode.LoginCode, "");
-                            inserLogRecord.WebErrorOccurred += (sender2, e2) =>
+                            LogRecordService logRecordService = new LogRecordService();
+                            logRecordService.InsertLogRecordRequest(LogRecordTypeCode.LoginCode, "");
+                            logRecordService.WebErrorOccurred += (sender2, e2) =>
                             {
                                 if (WebErrorOccurred != null)
                                 {
@@ -315,7 +315,7 @@ namespace DalmeVel.Services
                                 }
                             };
 
-                            inserLogRecord.InsertNetworkRecordRequest();
+                            logRecordService.InsertNetworkRecordRequest();
                             DALSQLiteFactory.Instance.CreateLogRecordStorageInstance().DeleteLogRecord();
                         }
 
@@ -368,9 +368,9 @@ namespace DalmeVel.Services
                                 tag.CreateHttpClientForResponse(url2, HttpClientOperation.DownloadStringAsync, null, null, null, true);
 
                                 //用户操作记录
-                                LogRecordService inserLogRecord = new LogRecordService();
-                                inserLogRecord.InsertLogRecordRequest(LogRecordTypeCode.LoginCode, "");
-                                inserLogRecord.WebErrorOccurred += (sender2, e2) =>
+                                LogRecordService logRecordService = new LogRecordService();
+                                logRecordService.InsertLogRecordRequest(LogRecordTypeCode.LoginCode, "");
+                                logRecordService.WebErrorOccurred += (sender2, e2) =>
                                 {
                                     if (WebErrorOccurred != null)
                                     {
@@ -378,7 +378,7 @@ namespace DalmeVel.Services
                                     }
                                 };
                                 
-                                inserLogRecord.InsertNetworkRecordRequest();
+                                logRecordService.InsertNetworkRecordRequest();
                                 DALSQLiteFactory.Instance.CreateLogRecordStorageInstance().DeleteLogRecord();
                             };
                             GetUseInfoCompleted += loginUserInfoHandler;
@@ -549,7 +549,7 @@ namespace DalmeVel.Services
                     #endregion
                     break;
 
-                case GET_SYSTETIME_TAG:
+                case GET_SYSTEM_TIME_TAG:
                     var serverDateResponse = JsonSerializer.Deserialize<ServerDateResponse>(receivedData);
                     if (GetDateCompleted != null && serverDateResponse != null && serverDateResponse.data != null)
                     {
@@ -566,7 +566,7 @@ namespace DalmeVel.Services
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_GET_SYSTETIME_TAG + receivedData);
+                        Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_GET_SYSTEM_TIME_TAG + receivedData);
                         FailureResponse(serverDateResponse, tagId);
                     }
                     break;
@@ -807,9 +807,9 @@ namespace DalmeVel.Services
         {
             var tag = new HttpClientManager();
             tag.HttpClientDelegate = this;
-            tag.TagId = GET_SYSTETIME_TAG;
+            tag.TagId = GET_SYSTEM_TIME_TAG;
 
-            var url = new Uri(AppData.BaseUrl + API_GET_SYSTETIME_TAG);
+            var url = new Uri(AppData.BaseUrl + API_GET_SYSTEM_TIME_TAG);
             tag.CreateHttpClientForResponse(url, HttpClientOperation.DownloadStringAsync, null, null, null, true);
         }
         #endregion
@@ -856,14 +856,14 @@ namespace DalmeVel.Services
             tag.TagId = GET_ZJJGXX_BYID_TAG;
 
 
-            var tagStirng = API_GET_ZJJGXX_BYID_TAG;
+            var apiPath = API_GET_ZJJGXX_BYID_TAG;
             if(AppData.IsExistsUserRole(UserRole.PORTAL_QYZ)|| AppData.IsExistsUserRole(UserRole.PORTAL_QYZ_GWS)
             )
             {
-                tagStirng = API_GET_ZJJGXX_BYID_FORQYZ_TAG;
+                apiPath = API_GET_ZJJGXX_BYID_FORQYZ_TAG;
             }
 
-            var url = new Uri(AppData.BaseUrl + tagStirng);
+            var url = new Uri(AppData.BaseUrl + apiPath);
             tag.CreateHttpClientForResponse(url, HttpClientOperation.DownloadStringAsync, null, null, null, true);
         }
         #endregion
