@@ -27,7 +27,7 @@ namespace DalmeVel.Services
         /// </summary>
         private const string LOG_LOGIN_ASYNC_TAG = " LoginAsync + sdp/yhxx/yhgl/userauthentication ";
         private const string LOG_LOGIN_FISCAL_ASYNC_TAG = " LoginFiscalAsync + sdp/yhxx/yhgl/userauthentication ";
-        private const string LOG_GET_USER_RULE_TAG = " GetUserRoleAsync + /sdp/yhxx/yhgl/getuserrole ";
+        private const string LOG_GET_USER_ROLE_TAG = " GetUserRoleAsync + /sdp/yhxx/yhgl/getuserrole ";
         private const string LOG_GET_SYSTEM_TIME_TAG = " GetSystemDateAsync + /sdp/stxx/jcxx/getsystemtime ";
         private const string LOG_GET_USER_NAME_TAG = " GetUserNameAsync + sdp/yhxx/yhgl/findbaseuserinfo ";
         private const string LOG_GET_USER_INFO_TAG = " GetUserInfoAsync + sdp/yhxx/yhgl/findbaseuserinfo ";
@@ -41,7 +41,7 @@ namespace DalmeVel.Services
         private const string LOGIN_ASYNC_TAG = "userauthentication";
         private const string LOGIN_INIT_ASYNC_TAG = "userauthentication_init";
         private const string LOGIN_FISCAL_ASYNC_TAG = "userauthentication_fiscal";
-        private const string GET_USER_RULE_TAG = "getuserrole";
+        private const string GET_USER_ROLE_TAG = "getuserrole";
         private const string GET_SYSTEM_TIME_TAG = "getsystemtime";
         private const string GET_USER_NAME_TAG = "findbaseuserinfo";
         private const string GET_USER_INFO_TAG = "findbaseuserinfo_full";
@@ -58,7 +58,7 @@ namespace DalmeVel.Services
         /// </summary>
         private const string API_LOGIN_ASYNC_TAG = "sdp/yhxx/yhgl/userauthentication";
         private const string API_LOGIN_INIT_ASYNC_TAG = "sdp/yhxx/yhgl/userauthentication";
-        private const string API_GET_USER_RULE_TAG = "sdp/yhxx/yhgl/getuserrole";
+        private const string API_GET_USER_ROLE_TAG = "sdp/yhxx/yhgl/getuserrole";
         private const string API_GET_SYSTEM_TIME_TAG = "sdp/stxx/jcxx/getsystemtime";
         private const string API_GET_USER_NAME_TAG = "sdp/yhxx/yhgl/findbaseuserinfo";
         private const string API_CHANGE_PASSWORD_TAG = "sdp/jcgl/yhgl/resetpwd";
@@ -82,10 +82,10 @@ namespace DalmeVel.Services
         /// <summary>
         /// 获取用户权限接口中返回的名字中包含的字符串
         /// </summary>
-        private const string USER_RULE_RESPONSE_NAME_1 = "营销人员";
-        private const string USER_RULE_RESPONSE_NAME_2 = "财务人员";
-        private const string USER_RULE_RESPONSE_NAME_3 = "系统管理员";
-        private const string USER_RULE_RESPONSE_NAME_4 = "企业主";
+        private const string USER_ROLE_RESPONSE_NAME_1 = "营销人员";
+        private const string USER_ROLE_RESPONSE_NAME_2 = "财务人员";
+        private const string USER_ROLE_RESPONSE_NAME_3 = "系统管理员";
+        private const string USER_ROLE_RESPONSE_NAME_4 = "企业主";
         #endregion
         #region 私有变量
 
@@ -300,8 +300,8 @@ namespace DalmeVel.Services
                         {
                             var tagRole = new HttpClientManager();
                             tagRole.HttpClientDelegate = this;
-                            tagRole.TagId = GET_USER_RULE_TAG;//记录当前是获取角色的
-                            var url2 = new Uri(AppData.BaseUrl + API_GET_USER_RULE_TAG);
+                            tagRole.TagId = GET_USER_ROLE_TAG;//记录当前是获取角色的
+                            var url2 = new Uri(AppData.BaseUrl + API_GET_USER_ROLE_TAG);
                             tagRole.CreateHttpClientForResponse(url2, HttpClientOperation.DownloadStringAsync, null, null, null, true);
 
                             //用户操作记录
@@ -363,8 +363,8 @@ namespace DalmeVel.Services
 
                                 var tag = new HttpClientManager();
                                 tag.HttpClientDelegate = this;
-                                tag.TagId = GET_USER_RULE_TAG;//记录当前是获取角色的
-                                var url2 = new Uri(AppData.BaseUrl + API_GET_USER_RULE_TAG);
+                                tag.TagId = GET_USER_ROLE_TAG;//记录当前是获取角色的
+                                var url2 = new Uri(AppData.BaseUrl + API_GET_USER_ROLE_TAG);
                                 tag.CreateHttpClientForResponse(url2, HttpClientOperation.DownloadStringAsync, null, null, null, true);
 
                                 //用户操作记录
@@ -407,7 +407,7 @@ namespace DalmeVel.Services
                     }
                     break;
 
-                case GET_USER_RULE_TAG:
+                case GET_USER_ROLE_TAG:
 
                     #region  专用于获取角色的 官网所用的增加方法
                     var getUserRoleResponse = JsonSerializer.Deserialize<UserRolesResponse>(receivedData);
@@ -427,10 +427,10 @@ namespace DalmeVel.Services
                                 break;
                             }
 
-                            if (data.name != USER_RULE_RESPONSE_NAME_1//营销人员
-                             && data.name != USER_RULE_RESPONSE_NAME_2//财务人员
-                             && data.name != USER_RULE_RESPONSE_NAME_3//系统管理员
-                             && data.name != USER_RULE_RESPONSE_NAME_4//企业主
+                            if (data.name != USER_ROLE_RESPONSE_NAME_1//营销人员
+                             && data.name != USER_ROLE_RESPONSE_NAME_2//财务人员
+                             && data.name != USER_ROLE_RESPONSE_NAME_3//系统管理员
+                             && data.name != USER_ROLE_RESPONSE_NAME_4//企业主
                              )
                             {
                                 flag = true;
@@ -543,7 +543,7 @@ namespace DalmeVel.Services
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_GET_USER_RULE_TAG + receivedData);
+                        Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_GET_USER_ROLE_TAG + receivedData);
                         FailureResponse(getUserRoleResponse, tagId);
                     }
                     #endregion
