@@ -26,7 +26,7 @@ namespace DalmeVel.Services
         private const string LOG_ASYNC_RESET_PASSWORD_TAG = " AsyncResetPassword sdp/sms/vcode/resetpassword ";
         private const string LOG_ASYNC_CKS_BGDLIST_TAG = " AsyncCksBgdList stp/sbxx/cks/listbgd ";
         private const string LOG_ASYNC_QUERY_CUSTOMER_BY_USERID_TAG = " AsyncQueryFtspInfraCustomerByUserId sdp/khxx/khgl/queryFtspInfraCustomerVOByUserId ";
-        private const string LOG_ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG = " AsyncSaveKhswxxAndDsfZh sdp/khxx/khgl/saveKhSwxxAndDsfZh";
+        private const string LOG_ASYNC_SAVE_KHSWXX_AND_DSFZH_TAG = " AsyncSaveKhswxxAndDsfZh sdp/khxx/khgl/saveKhSwxxAndDsfZh";
         #endregion
         #region 网络请求协议 TAG
         private const string WEB_ERROR_INFO_TAG = "服务器繁忙，请稍候重试";
@@ -43,7 +43,7 @@ namespace DalmeVel.Services
         private const string ASYNC_RESET_PASSWORD_TAG = "resetpassword";
         private const string ASYNC_CKS_BGDLIST_TAG = "listbgd";
         private const string ASYNC_QUERY_CUSTOMER_BY_USERID_TAG = "queryFtspInfraCustomerVOByUserId";
-        private const string ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG = "saveKhSwxxAndDsfZh";
+        private const string ASYNC_SAVE_KHSWXX_AND_DSFZH_TAG = "saveKhSwxxAndDsfZh";
         private const string API_ASYNC_QYZ_USERID_TAG = "sap/ztxx/ztgl/listnotusebyqyzuserid";
         private const string API_ASYNC_ZJ_USERID_TAG = "sdp/khxx/khgl/querysimplekhxxlist";
         private const string API_ASYNC_GET_KHXX_BYID_TAG = "sdp/khxx/khgl/findkhswxxbyid";
@@ -53,7 +53,7 @@ namespace DalmeVel.Services
         private const string API_ASYNC_RESET_PASSWORD_TAG = "sdp/sms/vcode/resetpassword";
         private const string API_ASYNC_CKS_BGDLIST_TAG = "stp/sbxx/cks/listbgd";
         private const string API_ASYNC_QUERY_CUSTOMER_BY_USERID_TAG = "sdp/khxx/khgl/queryFtspInfraCustomerVOByUserId";
-        private const string API_ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG = "sdp/khxx/khgl/saveKhSwxxAndDsfZh";
+        private const string API_ASYNC_SAVE_KHSWXX_AND_DSFZH_TAG = "sdp/khxx/khgl/saveKhSwxxAndDsfZh";
         #endregion
         #region 网络请求成功回调事件
         public event EventHandler<ServiceEventArgs<String>> WebErrorOccurred;
@@ -136,13 +136,13 @@ namespace DalmeVel.Services
                     }
                     break;
                 case ASYNC_GET_KHXX_HAVEZT_TAG:
-                    QyzInfoHaveZtResponse weEncompanyZtInfo = JsonSerializer.Deserialize<QyzInfoHaveZtResponse>(receivedData);
-                    if (weEncompanyZtInfo != null && weEncompanyZtInfo.success && weEncompanyZtInfo.data != null && SyncCustomerHaveZtInfoCompleted != null)
+                    QyzInfoHaveZtResponse haveZtResponse = JsonSerializer.Deserialize<QyzInfoHaveZtResponse>(receivedData);
+                    if (haveZtResponse != null && haveZtResponse.success && haveZtResponse.data != null && SyncCustomerHaveZtInfoCompleted != null)
                     {
-                        SyncCustomerHaveZtInfoCompleted(this, new ServiceEventArgs<List<QyzInfo>>(weEncompanyZtInfo.data.list));
+                        SyncCustomerHaveZtInfoCompleted(this, new ServiceEventArgs<List<QyzInfo>>(haveZtResponse.data.list));
                     } else {
                         Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_ASYNC_GET_KHXX_HAVEZT_TAG + receivedData);
-                        FailureResponse(weEncompanyZtInfo, tagId);
+                        FailureResponse(haveZtResponse, tagId);
                     }
                     break;
                 case ASYNC_GET_MESSAGE_CODE_TAG:
@@ -211,7 +211,7 @@ namespace DalmeVel.Services
                         FailureResponse(null, tagId);
                     }
                     break;
-                case ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG:
+                case ASYNC_SAVE_KHSWXX_AND_DSFZH_TAG:
                     ResponseBase retSaveReturnData = JsonSerializer.Deserialize<ResponseBase>(receivedData);
                     if (retSaveReturnData != null && SyncSaveKhswxxAndDsfZhCompleted != null)
                     {
@@ -219,7 +219,7 @@ namespace DalmeVel.Services
                     }
                     else
                     {
-                        Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG + receivedData);
+                        Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_ASYNC_SAVE_KHSWXX_AND_DSFZH_TAG + receivedData);
                         // As above, only the generic busy message is reported for a failed save.
                         FailureResponse(null, tagId);
                     }
@@ -468,7 +468,7 @@ namespace DalmeVel.Services
         {
             var client = new HttpClientManager();
             client.HttpClientDelegate = this;
-            client.TagId = ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG;
+            client.TagId = ASYNC_SAVE_KHSWXX_AND_DSFZH_TAG;
             // The e-tax login is wrapped as a one-item account list. The company and its tax
             // number are carried in a TaxSwxxInfo that is serialized as JSON into the single form
             // field ftspInfraCustomerVO, rather than sent as separate fields.
@@ -484,9 +484,9 @@ namespace DalmeVel.Services
             tsi.obnelixKhDsfXtzhList = ftspKhDsfXtzhList;
             NameValueCollection paramValues = new NameValueCollection();
             paramValues.Add("ftspInfraCustomerVO", JsonSerializer.Serialize(tsi));
-            Uri httpUri = new Uri(AppData.BaseUrl + API_ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG);
+            Uri httpUri = new Uri(AppData.BaseUrl + API_ASYNC_SAVE_KHSWXX_AND_DSFZH_TAG);
             client.CreateHttpClientForResponse(httpUri, HttpClientOperation.UploadValueAsync, null, paramValues, null, true);
-            Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_ASYNC_SAVE_KHSWZZ_AND_DSFZH_TAG);
+            Logger.WriteLog(LogLevel.ERROR, LOG_FORMAT_TAG + LOG_ASYNC_SAVE_KHSWXX_AND_DSFZH_TAG);
         }
     }
 }
