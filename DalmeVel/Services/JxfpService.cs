@@ -18,14 +18,14 @@ namespace DalmeVel.Services
         private const string LOG_FORMAT_TAG = "DalmeVel.Services,JxfpService,";   // 日志
         private const string LOG_IMPORT_JXFP_ASYNC_TAG = @" ImportAsync + sap/fpxx/cgfp/importbykhid ";
         private const string LOG_SEARCH_JXFP_ASYNC_TAG = @" SearchAsync + sap/fpxx/cgfp/querybykhid ";
-        private const string LOG_QYERY_JXFP_ASYNC_TAG = @" QueryAsync + sap/fpxx/cgfp/querybykhid ";
+        private const string LOG_QUERY_JXFP_ASYNC_TAG = @" QueryAsync + sap/fpxx/cgfp/querybykhid ";
         private const string IMPORT_JXFP_ASYNC_TAG = "ImportAsync";                   // 导入进项发票接口标记
         private const string SEARCH_JXFP_ASYNC_TAG = "SearchAsync";                   // 查询进项发票接口标记
-        private const string QYERY_JXFP_ASYNC_TAG = "QueryAsync";                     // 查询客户端进项发票接口标记
+        private const string QUERY_JXFP_ASYNC_TAG = "QueryAsync";                     // 查询客户端进项发票接口标记
         private const string WEB_ERROR_INFO_TAG = "服务器繁忙，请稍候重试";             // 服务器错误信息
         private const string API_IMPORT_JXFP_ASYNC_TAG = "sap/fpxx/cgfp/importbykhid";
         private const string API_SEARCH_JXFP_ASYNC_TAG = "sap/fpxx/cgfp/querybykhid";
-        private const string API_QYERY_JXFP_ASYNC_TAG = "sap/fpxx/cgfp/querybykhid";
+        private const string API_QUERY_JXFP_ASYNC_TAG = "sap/fpxx/cgfp/querybykhid";
         private const string MXLIST_NAME_TAG_1 = "一般货物及劳务";
         private const string MXLIST_NAME_TAG_2 = "应税服务";
         private const string MXLIST_NAME_TAG_3 = "混合经营";
@@ -167,9 +167,9 @@ namespace DalmeVel.Services
                         }
                         break;
                     }
-                case QYERY_JXFP_ASYNC_TAG:
+                case QUERY_JXFP_ASYNC_TAG:
                     {
-                        Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_QYERY_JXFP_ASYNC_TAG + receivedData);   // 记录日志
+                        Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_QUERY_JXFP_ASYNC_TAG + receivedData);   // 记录日志
                         JxfpResponse result = JsonSerializer.Deserialize<JxfpResponse>(receivedData);
                         // Unlike Search, an empty list counts as no result. QueryCompleted is not
                         // raised then, and the static list keeps the rows from the previous query.
@@ -478,17 +478,17 @@ namespace DalmeVel.Services
         {
             HttpClientManager httpClient = new HttpClientManager();
             httpClient.HttpClientDelegate = this;
-            httpClient.TagId = QYERY_JXFP_ASYNC_TAG;
+            httpClient.TagId = QUERY_JXFP_ASYNC_TAG;
 
             string parameter = "khId=" + customerId + "&ssQj=" + AppData.TaxDate;
             NameValueCollection getParameter = new NameValueCollection();
             getParameter.Add("khId", customerId);
             getParameter.Add("ssQj", AppData.TaxDate);
-            Uri url = new Uri(AppData.BaseUrl + API_QYERY_JXFP_ASYNC_TAG);            
+            Uri url = new Uri(AppData.BaseUrl + API_QUERY_JXFP_ASYNC_TAG);            
             // Same endpoint and parameters as SearchAsync. Only the tag differs, and the tag
             // chooses the display formatting applied in ReceiveResponse.
             httpClient.CreateHttpClientForResponse(url, HttpClientOperation.UploadValueAsync, parameter, getParameter, null, true);  // 异步请求
-            Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_QYERY_JXFP_ASYNC_TAG + @" ↑ " + parameter);   // 记录日志
+            Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_QUERY_JXFP_ASYNC_TAG + @" ↑ " + parameter);   // 记录日志
         }
         #endregion
 
