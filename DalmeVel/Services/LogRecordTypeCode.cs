@@ -32,7 +32,7 @@ namespace DalmeVel.Services
         private static readonly string APPLICATION_CRASH_CODE = "03010000";
         private static readonly string SERVICE_EXCEPTION_CODE = "03020000";
         private static readonly string INNER_ERROR_CODE = "03030000";
-        private static readonly string Invoive_Extraction_Error_Code = "03030001";
+        private static readonly string INVOICE_EXTRACTION_ERROR_CODE = "03030001";
         private static readonly string DZSWJ_LOGON_CODE = "01010004";
 
         private int type;
@@ -62,7 +62,7 @@ namespace DalmeVel.Services
                 case 5:
                     return IMPORT_SOFTWARE_CODE;
                 case 6:
-                    return Invoive_Extraction_Error_Code;
+                    return INVOICE_EXTRACTION_ERROR_CODE;
                 case 7:
                     return DZSWJ_LOGON_CODE;
             }
