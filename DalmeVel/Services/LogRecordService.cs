@@ -190,15 +190,15 @@ namespace DalmeVel.Services
 
         public void UploadLogRecordToServer(LogRecordInfoRequest record)
         {
-            var httpClientDelegate = new HttpClientManager();
-            httpClientDelegate.HttpClientDelegate = this;
-            httpClientDelegate.TagId = INSERT_LOG_RECORD_TO_SERVER;
+            var httpClientManager = new HttpClientManager();
+            httpClientManager.HttpClientDelegate = this;
+            httpClientManager.TagId = INSERT_LOG_RECORD_TO_SERVER;
 
             var vars = new NameValueCollection();
             var log = JsonSerializer.Serialize<LogRecordInfoRequest>(record);
             vars.Add("log", log);
             var uri = new Uri(AppData.BaseUrl + API_LOG_RECORD_TAG);
-            httpClientDelegate.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, null, vars);
+            httpClientManager.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, null, vars);
             Logger.WriteLog(LogLevel.Info, LOG_FORMAT_TAG + LOG_INSERT_LOG_RECORD_TO_SERVER + log);
         }
 
@@ -239,15 +239,15 @@ namespace DalmeVel.Services
         #region 新浪IP
         internal void SearchAreaOfIpBySina()
         {
-            var httpClientDelegate = new HttpClientManager();
-            httpClientDelegate.HttpClientDelegate = this;
-            httpClientDelegate.TagId = SEARCH_AREA_IP;
+            var httpClientManager = new HttpClientManager();
+            httpClientManager.HttpClientDelegate = this;
+            httpClientManager.TagId = SEARCH_AREA_IP;
 
             var uri = new Uri(API_SEARCH_AREA_IP);
             var vars = new NameValueCollection();
             // Issues an upload with an empty form to the lookup URL; the reply is handled under
             // the SEARCH_AREA_IP tag.
-            httpClientDelegate.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, null, vars);
+            httpClientManager.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, null, vars);
           
             Logger.WriteLog(LogLevel.Info, LOG_FORMAT_TAG + LOG_SEARCH_AREA_IP);
         }
@@ -256,13 +256,13 @@ namespace DalmeVel.Services
         #region 搜狐IP库
         internal void SearchAreaOfIpBySohu()
         {
-            var httpClientDelegate = new HttpClientManager();
-            httpClientDelegate.HttpClientDelegate = this;
-            httpClientDelegate.TagId = SOHU_CITYDATA_IP;
+            var httpClientManager = new HttpClientManager();
+            httpClientManager.HttpClientDelegate = this;
+            httpClientManager.TagId = SOHU_CITYDATA_IP;
 
             var uri = new Uri(API_SOHU_CITYDATA_IP);
             var vars = new NameValueCollection();
-            httpClientDelegate.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, null, vars);
+            httpClientManager.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, null, vars);
 
             Logger.WriteLog(LogLevel.Info, LOG_FORMAT_TAG + LOG_SOHU_CITYDATA_IP);
         }

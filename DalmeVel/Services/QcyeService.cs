@@ -251,9 +251,9 @@ namespace DalmeVel.Services
         /// </summary>
         public void ImportAsync(string customerID, List<Qcye> qcyes)
         {
-            var httpClientDelegate = new HttpClientManager();
-            httpClientDelegate.HttpClientDelegate = this;
-            httpClientDelegate.TagId = IMPORT_ASYNC_CSYE_TAG;
+            var httpClientManager = new HttpClientManager();
+            httpClientManager.HttpClientDelegate = this;
+            httpClientManager.TagId = IMPORT_ASYNC_CSYE_TAG;
 
             var log = "khId=" + customerID + "&csyeList=";
             if (qcyes == null || qcyes.Count == 0)
@@ -273,7 +273,7 @@ namespace DalmeVel.Services
             var uri = new Uri(AppData.BaseUrl + API_IMPORT_ASYNC_CSYE_TAG);
             // Passes the customer ID through as paramId so ReceiveResponse can update that
             // customer's state.
-            httpClientDelegate.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, log, vars, new List<string> { customerID });
+            httpClientManager.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, log, vars, new List<string> { customerID });
           
             Logger.WriteLog(LogLevel.Info, LOG_FORMAT_TAG + LOG_IMPORT_ASYNC_CSYE_TAG + "↑ " + log);
         }
@@ -291,32 +291,32 @@ namespace DalmeVel.Services
                 return;
             }
 
-            var httpClientDelegate = new HttpClientManager();
-            httpClientDelegate.HttpClientDelegate = this;
-            httpClientDelegate.TagId = GET_CSYE_SBXM_ASYNC_TAG;
+            var httpClientManager = new HttpClientManager();
+            httpClientManager.HttpClientDelegate = this;
+            httpClientManager.TagId = GET_CSYE_SBXM_ASYNC_TAG;
 
             var uri = new Uri(AppData.BaseUrl + API_GET_CSYE_SBXM_ASYNC_TAG);
-            httpClientDelegate.CreateHttpClientForResponse(uri, HttpClientOperation.DownloadStringAsync);
+            httpClientManager.CreateHttpClientForResponse(uri, HttpClientOperation.DownloadStringAsync);
         }
 
         public void GetSbcsyeswLbAsync(string szdm)
         {
-            var httpClientDelegate = new HttpClientManager();
-            httpClientDelegate.HttpClientDelegate = this;
-            httpClientDelegate.TagId = GET_CSYE_SBLB_YE_ASYNC_TAG;
+            var httpClientManager = new HttpClientManager();
+            httpClientManager.HttpClientDelegate = this;
+            httpClientManager.TagId = GET_CSYE_SBLB_YE_ASYNC_TAG;
 
             var log = "szdm=" + szdm;
             var vars = new NameValueCollection();
             vars.Add("szdm", szdm);
             var uri = new Uri(AppData.BaseUrl + API_GET_CSYE_SBLB_YE_ASYNC_TAG);
-            httpClientDelegate.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, log, vars);
+            httpClientManager.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, log, vars);
         }
 
         public void GetSbcsyeswLbYeAsync(string customerID, string swlbId)
         {
-            var httpClientDelegate = new HttpClientManager();
-            httpClientDelegate.HttpClientDelegate = this;
-            httpClientDelegate.TagId = GET_CSYE_SWLB_YE_ASYNC_TAG;
+            var httpClientManager = new HttpClientManager();
+            httpClientManager.HttpClientDelegate = this;
+            httpClientManager.TagId = GET_CSYE_SWLB_YE_ASYNC_TAG;
 
             // kjQj is taken from AppData.TaxDate at call time, not from a parameter.
             var log = "khId=" + customerID + "&swlbId=" + swlbId + "&kjQj=" + AppData.TaxDate;
@@ -325,7 +325,7 @@ namespace DalmeVel.Services
             vars.Add("swlbId", swlbId);
             vars.Add("kjQj", AppData.TaxDate);
             var uri = new Uri(AppData.BaseUrl + API_GET_CSYE_SWLB_YE_ASYNC_TAG);
-            httpClientDelegate.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, log, vars);
+            httpClientManager.CreateHttpClientForResponse(uri, HttpClientOperation.UploadValueAsync, log, vars);
         }
     }
 }
