@@ -191,7 +191,7 @@ namespace DalmeVel.Services
                                 catch (Exception error)
                                 {
                                     res.data[i].je = "0.00";
-                                    Logger.WriteLog(LogLevel.Error, "DalmeVel.Services,QcyeService,,ReceiveResponse," + error.Message);
+                                    Logger.WriteLog(LogLevel.Error, LOG_FORMAT_TAG + ",ReceiveResponse," + error.Message);
                                 }
                             }
                         }
@@ -229,14 +229,14 @@ namespace DalmeVel.Services
                 {
                     errorMsg = AppData.ErrorCodes[res.errCode];
                 }
-                Logger.WriteLog(LogLevel.Info, "DalmeVel.Services,QcyeService," + tagId + errorMsg);
+                Logger.WriteLog(LogLevel.Info, LOG_FORMAT_TAG + tagId + errorMsg);
                 this.WebErrorOccurred(this, new ServiceEventArgs<string>(errorMsg));
             }
         }
 
         public void HandleFailureResponse(Exception error, string tagId)
         {
-            Logger.WriteLog(LogLevel.Info, "DalmeVel.Services,QcyeService," + tagId + error.Message);
+            Logger.WriteLog(LogLevel.Info, LOG_FORMAT_TAG + tagId + error.Message);
 
             if (this.WebErrorOccurred != null)
             {
