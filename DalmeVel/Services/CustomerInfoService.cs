@@ -368,7 +368,7 @@ namespace DalmeVel.Services
         {
             // Null fields become empty strings so the serialized request always contains every
             // key.
-            var customerBaseInfoRequest = new CustomerBaseInfoRequest
+            return new CustomerBaseInfoRequest
             {
                 id = detail.id.GetDefaultString(string.Empty),
                 faxNo = detail.faxNo.GetDefaultString(string.Empty),
@@ -391,8 +391,6 @@ namespace DalmeVel.Services
                 gszgswj = detail.zgswjg.GetDefaultString(string.Empty),
                 gsSgy = detail.zdsyzdm.GetDefaultString(string.Empty)
             };
-
-            return customerBaseInfoRequest;
         }
 
         private SzxxRequest GetSzxxInfoRequest(CustomerDetail detail)

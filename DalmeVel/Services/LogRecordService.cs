@@ -276,7 +276,7 @@ namespace DalmeVel.Services
         {
             // Each request carries exactly one log entry; seq is the app-wide GUID, so every
             // record from this session shares the same seq.
-            var record = new LogRecordInfoRequest
+            return new LogRecordInfoRequest
             {
                 device = Device.Instance,
                 logs = new List<LogRecord> 
@@ -290,7 +290,6 @@ namespace DalmeVel.Services
                     }
                 }
             };
-            return record;
         }
 
         public void InsertLogRecordRequest(LogRecordTypeCode logType, String content)

@@ -1014,8 +1014,7 @@ namespace DalmeVel.Services
             cryptoStream.Close();
 
             // Return decrypted string. 
-            string result = Encoding.UTF8.GetString(plainBytes, 0, decryptedCount).TrimEnd("\0".ToCharArray());
-            return result;
+            return Encoding.UTF8.GetString(plainBytes, 0, decryptedCount).TrimEnd("\0".ToCharArray());
         }
 
         #region 获取用户信息
