@@ -318,10 +318,10 @@ namespace DalmeVel.Services
                         mxList.jshj = (Convert.ToDecimal(jxfps[i].seHj) + Convert.ToDecimal(jxfps[i].jeHj)).ToString("N2");
                         // The rate arrives as a percent string and is sent as a fraction. For
                         // example, "13%" becomes "0.13".
-                        mxList.sl = (Convert.ToDecimal(jxfps[i].sl.Replace("%", string.Empty)) / (decimal)100).ToString();
+                        mxList.sl = (Convert.ToDecimal(jxfps[i].sl.Replace("%", string.Empty)) / 100).ToString();
                         // sl on the invoice is overwritten with the fraction, so running the
                         // import twice on the same list would divide by 100 again.
-                        jxfps[i].sl = (Convert.ToDecimal(jxfps[i].sl.Replace("%", string.Empty)) / (decimal)100).ToString();
+                        jxfps[i].sl = (Convert.ToDecimal(jxfps[i].sl.Replace("%", string.Empty)) / 100).ToString();
                         jxfps[i].mxList = new List<MxList>();
                         jxfps[i].mxList.Add(mxList);
                     }
@@ -409,10 +409,10 @@ namespace DalmeVel.Services
                     try
                     {
                         mxList.jshj = (Convert.ToDecimal(jxfps[i].seHj) + Convert.ToDecimal(jxfps[i].jeHj)).ToString("N2");
-                        mxList.sl = (Convert.ToDecimal(jxfps[i].sl.Replace("%", string.Empty)) / (decimal)100).ToString();
+                        mxList.sl = (Convert.ToDecimal(jxfps[i].sl.Replace("%", string.Empty)) / 100).ToString();
                         // sl on the invoice is overwritten with the fraction, so running the
                         // import twice on the same list would divide by 100 again.
-                        jxfps[i].sl = (Convert.ToDecimal(jxfps[i].sl.Replace("%", string.Empty)) / (decimal)100).ToString();
+                        jxfps[i].sl = (Convert.ToDecimal(jxfps[i].sl.Replace("%", string.Empty)) / 100).ToString();
                         jxfps[i].mxList = new List<MxList>();
                         jxfps[i].mxList.Add(mxList);
                     }
