@@ -61,15 +61,15 @@ namespace DalmeVel.Services
                             // Every literal "null" is replaced with an empty quoted string before
                             // parsing, and this also touches substrings inside values.
                             var result = e.Result.Replace("null", @"""""");
-                            var rest = XmlSerializer.Deserialize<IpInfo>(result);
-                            if (rest == null)
+                            var ipInfo = XmlSerializer.Deserialize<IpInfo>(result);
+                            if (ipInfo == null)
                             {
                                 // A null result here means the XML could not be deserialized. The
                                 // raw response text goes into the uploaded log.
                                 UploadErrorLog(LOG_FORMAT_TAG + "https://freegeoip.net/xml/获取IP地址失败：返回信息（" + result + ")");
                                 return;
                             }
-                            AsyncGetIpInfosCompleted(sender, new ServiceEventArgs<IpInfo>(rest));
+                            AsyncGetIpInfosCompleted(sender, new ServiceEventArgs<IpInfo>(ipInfo));
                         }
                     }
                     else
@@ -123,13 +123,13 @@ namespace DalmeVel.Services
                                     {
                                         // The null check below catches only deserializer failures
                                         // that return null.
-                                        var rest = JsonSerializer.Deserialize<TbIpInfo>(result);
-                                        if (rest == null)
+                                        var tbIpInfo = JsonSerializer.Deserialize<TbIpInfo>(result);
+                                        if (tbIpInfo == null)
                                         {
                                             UploadErrorLog(LOG_FORMAT_TAG + getIpAddressUrlFromTb + ip + "；获取IP地址失败：返回信息（" + result + ")");
                                             return;
                                         }
-                                        AsyncGetTbIpInfosByModelCompleted?.Invoke(sender, new ServiceEventArgs<TbIpInfo>(rest));
+                                        AsyncGetTbIpInfosByModelCompleted?.Invoke(sender, new ServiceEventArgs<TbIpInfo>(tbIpInfo));
                                     }
                                     break;
                             }
