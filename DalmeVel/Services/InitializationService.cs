@@ -37,13 +37,13 @@ namespace DalmeVel.Services
         private const string LOG_SEARCH_ACCT_ASYNC_TAG = " SearchAcctAync + sap/ztkm/kjkm/export ";
         private const string LOG_EXPORT_GLCUST_ASYNC_TAG = " SearchGLCustAnyc + sap/ztjc/wldw/exportwldw ";
         private const string LOG_IMPORT_GLCUST_ASYNC_TAG = " ImportGLCustAnyc +  sap/ztjc/wldw/importwldw ";
-        private const string LOG_SEARCH_GLCUST_ASYNC_TAG = " SearchGetZTInfo + sap/ztxx/ztgl/findbykhid ";
+        private const string LOG_SEARCH_ZTINFO_ASYNC_TAG = " SearchGetZTInfo + sap/ztxx/ztgl/findbykhid ";
         private const string LOG_TYYWCZ_INITIAL_ASYNC_TAG = "GetYwczInfo + /tyywcz";
         private const string LOG_IMPORT_KMYE_ASYNC_TAG = " ImportKmyeAnyc + sap/ztye/kmye/importkmye ";
         private const string LOG_IMPORT_WLDWYE_ASYNC_TAG = " ImportWldwyeAnyc +  sap/ztye/kmye/importwldwye ";
         private const string LOG_IMPORT_PZXX_ASYNC_TAG = " ImportPzxxAnyc +  sap/pzxx/pzgl/import ";
-        private const string LOG_INSERT_GLCUST_ASYNC_TAG = " InsertKjkm +  sap/ztkm/kjkm/insert ";
-        private const string LOG_MULTI_INSERT_GLCUST_ASYNC_TAG = " MultiInsertKjkms +  sap/ztkm/kjkm/import ";
+        private const string LOG_INSERT_KJKM_ASYNC_TAG = " InsertKjkm +  sap/ztkm/kjkm/insert ";
+        private const string LOG_MULTI_INSERT_KJKM_ASYNC_TAG = " MultiInsertKjkms +  sap/ztkm/kjkm/import ";
         private const string LOG_CHECK_PZXX_ASYNC_TAG = " Checkout sap/pzxx/qmcl/jzcl ";
         private const string LOG_IMPORT_PJXX_ASYNC_TAG = " AsyncImportPjxx sap/pjxx/pjgl/import ";
 
@@ -55,13 +55,13 @@ namespace DalmeVel.Services
         private const string EXPORT_ACCT_ASYNC_TAG = "export";
         private const string EXPORT_GLCUST_ASYNC_TAG = "exportwldw";
         private const string IMPORT_GLCUST_ASYNC_TAG = "ImportWldw";
-        private const string SEARCH_GLCUST_ASYNC_TAG = "SearchGetZTInfo";
+        private const string SEARCH_ZTINFO_ASYNC_TAG = "SearchGetZTInfo";
         private const string TYYWCZ_INITIAL_ASYNC_TAG = "GetYwczInfo";
         private const string IMPORT_KMYE_ASYNC_TAG = "ImportKmyeAsnyc";
         private const string IMPORT_WLDWYE_ASYNC_TAG = "ImportWldwyeAsnyc";
         private const string IMPORT_PZXX_ASYNC_TAG = "ImportPzxxAnyc";
-        private const string INSERT_GLCUST_ASYNC_TAG = "InsertKjkm";
-        private const string MULTI_INSERT_GLCUST_ASYNC_TAG = "MultiInsertKjkms";
+        private const string INSERT_KJKM_ASYNC_TAG = "InsertKjkm";
+        private const string MULTI_INSERT_KJKM_ASYNC_TAG = "MultiInsertKjkms";
         private const string CHECK_PZXX_ASYNC_TAG = "Checkout";
         private const string IMPORT_PJXX_ASYNC_TAG = "ImportPjxx";
 
@@ -75,13 +75,13 @@ namespace DalmeVel.Services
         private const string API_SEARCH_KJKM_ASYNC_TAG = "sap/ztkm/kjkm/export";
         private const string API_EXPORT_WLDWXX_ASYNC_TAG = "sap/ztjc/wldw/exportwldw";
         private const string API_IMPORT_WLDWXX_ASYNC_TAG = "sap/ztjc/wldw/importwldw";
-        private const string API_SEARCH_GLCUST_ASYNC_TAG = "sap/ztxx/ztgl/findbykhid";
+        private const string API_SEARCH_ZTINFO_ASYNC_TAG = "sap/ztxx/ztgl/findbykhid";
         private const string API_TYYWCZ_INITIAL_ASYNC_TAG = "tyywcz";
         private const string API_IMPORT_KMYE_ASYNC_TAG = "sap/ztye/kmye/importkmye";
         private const string API_IMPORT_WLDWYE_ASYNC_TAG = "sap/ztye/kmye/importwldwye";
         private const string API_IMPORT_PZXX_ASYNC_TAG = "sap/pzxx/pzgl/import";
-        private const string API_INSERT_GLCUST_ASYNC_TAG = "sap/ztkm/kjkm/insert";
-        private const string API_MULTI_INSERT_GLCUST_ASYNC_TAG = "sap/ztkm/kjkm/import";
+        private const string API_INSERT_KJKM_ASYNC_TAG = "sap/ztkm/kjkm/insert";
+        private const string API_MULTI_INSERT_KJKM_ASYNC_TAG = "sap/ztkm/kjkm/import";
         private const string API_CHECK_PZXX_ASYNC_TAG = "sap/pzxx/qmcl/jzcl";
         private const string API_IMPORT_PJXX_ASYNC_TAG = "sap/pjxx/pjgl/import";
 
@@ -387,7 +387,7 @@ namespace DalmeVel.Services
 
             #region 账通途获取和余额导入
 
-            else if (tagId == SEARCH_GLCUST_ASYNC_TAG)
+            else if (tagId == SEARCH_ZTINFO_ASYNC_TAG)
             {
                 var response = receivedData.Deserialize<ZtInfoResponse>();
                 // On failure this branch raises SearchGetZtInfoComplete with null instead of
@@ -399,7 +399,7 @@ namespace DalmeVel.Services
                 }
                 else
                 {
-                    Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_SEARCH_GLCUST_ASYNC_TAG + receivedData);
+                    Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_SEARCH_ZTINFO_ASYNC_TAG + receivedData);
                     if (SearchGetZtInfoComplete != null)
                     {
                         SearchGetZtInfoComplete(this, new ServiceEventArgs<Ztinfo>(null));
@@ -428,7 +428,7 @@ namespace DalmeVel.Services
                                 // Only sub-responses whose key contains the account-set lookup
                                 // path are kept; GetYwczInfo sets that path on every request item
                                 // so the replies match here.
-                                if (param.Key.Contains(API_SEARCH_GLCUST_ASYNC_TAG))
+                                if (param.Key.Contains(API_SEARCH_ZTINFO_ASYNC_TAG))
                                 {
                                     //取得信息
                                     var ztInfoResponse =
@@ -514,7 +514,7 @@ namespace DalmeVel.Services
             #endregion
 
             #region 科目新增
-            else if (tagId == INSERT_GLCUST_ASYNC_TAG)
+            else if (tagId == INSERT_KJKM_ASYNC_TAG)
             {
                 var response = receivedData.Deserialize<ResponseBase>();
                 if (response != null && !string.IsNullOrEmpty(response.message) && InsertKjkmComplete != null)
@@ -523,12 +523,12 @@ namespace DalmeVel.Services
                 }
                 else
                 {
-                    Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_INSERT_GLCUST_ASYNC_TAG + receivedData);
+                    Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_INSERT_KJKM_ASYNC_TAG + receivedData);
                     FailureResponse(response, tagId);
                 }
             }
 
-            else if (tagId == MULTI_INSERT_GLCUST_ASYNC_TAG)
+            else if (tagId == MULTI_INSERT_KJKM_ASYNC_TAG)
             {
                 var response = receivedData.Deserialize<ResponseBase>();
                 if (response != null && !string.IsNullOrEmpty(response.message) && MultiInsertKjkmComplete != null)
@@ -539,7 +539,7 @@ namespace DalmeVel.Services
                 {
                     // This failure is logged under the single-insert tag, so the log does not tell
                     // the two insert calls apart.
-                    Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_INSERT_GLCUST_ASYNC_TAG + receivedData);
+                    Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_INSERT_KJKM_ASYNC_TAG + receivedData);
                     FailureResponse(response, tagId);
                 }
             }
@@ -799,19 +799,19 @@ namespace DalmeVel.Services
         {
             var httpClientManager = new HttpClientManager();
             httpClientManager.HttpClientDelegate = this;
-            httpClientManager.TagId = SEARCH_GLCUST_ASYNC_TAG;
+            httpClientManager.TagId = SEARCH_ZTINFO_ASYNC_TAG;
             string param = "khId=" + customerId;
 
             var paramCollection = new NameValueCollection();
             paramCollection.Add("khId", customerId);
 
-            Uri transactionUri = new Uri (AppData.BaseUrl + API_SEARCH_GLCUST_ASYNC_TAG);
+            Uri transactionUri = new Uri (AppData.BaseUrl + API_SEARCH_ZTINFO_ASYNC_TAG);
 
 	    httpClientManager.CreateHttpClientForResponse (transactionUri, 
 							   HttpClientOperation.UploadValueAsync, param,
                                                            paramCollection, null, true);
 
-            Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_SEARCH_GLCUST_ASYNC_TAG + param);
+            Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_SEARCH_ZTINFO_ASYNC_TAG + param);
         }
 
         public void GetYwczInfo(List<Ywcz> yzczs)
@@ -826,7 +826,7 @@ namespace DalmeVel.Services
                 {
                     // Every item's url is overwritten with the account-set lookup path, which is
                     // also the key the reply branch looks for.
-                    ywcz.url = API_SEARCH_GLCUST_ASYNC_TAG;
+                    ywcz.url = API_SEARCH_ZTINFO_ASYNC_TAG;
                 }
                 // The caller's list is changed in place, so the caller sees the url set on its
                 // items.
@@ -963,14 +963,14 @@ namespace DalmeVel.Services
 
             var httpClientManager = new HttpClientManager();
             httpClientManager.HttpClientDelegate = this;
-            httpClientManager.TagId = INSERT_GLCUST_ASYNC_TAG;
+            httpClientManager.TagId = INSERT_KJKM_ASYNC_TAG;
             string param = "kjkm=";
             if (kjkm != null)
             {
                 param += kjkm.Serialize();
             }
 
-            Uri transactionUri = new Uri(AppData.BaseUrl + API_INSERT_GLCUST_ASYNC_TAG);
+            Uri transactionUri = new Uri(AppData.BaseUrl + API_INSERT_KJKM_ASYNC_TAG);
 
             var paramCollection = new NameValueCollection();
             paramCollection.Add("kjkm", kjkm.Serialize());
@@ -979,7 +979,7 @@ namespace DalmeVel.Services
                                                          paramCollection, null,
                                                          true);
 
-            Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_INSERT_GLCUST_ASYNC_TAG + param);
+            Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_INSERT_KJKM_ASYNC_TAG + param);
         }
 
         public void MultiInsertKjkms(string ztxxId, List<SAPKmxx> kmxxs)
@@ -1006,7 +1006,7 @@ namespace DalmeVel.Services
             }
             var httpClientManager = new HttpClientManager();
             httpClientManager.HttpClientDelegate = this;
-            httpClientManager.TagId = MULTI_INSERT_GLCUST_ASYNC_TAG;
+            httpClientManager.TagId = MULTI_INSERT_KJKM_ASYNC_TAG;
             // A null kmxxs throws in the loop above, so kjkms is never null here.
             string param = "ztZtxxId=" + ztxxId + "&kjkmList=";
             if (kjkms != null)
@@ -1018,13 +1018,13 @@ namespace DalmeVel.Services
             paramCollection.Add("ztZtxxId", ztxxId);
             paramCollection.Add("kjkmList", kjkms.Serialize());
 	    
-            Uri transactionUri = new Uri(AppData.BaseUrl + API_MULTI_INSERT_GLCUST_ASYNC_TAG);
+            Uri transactionUri = new Uri(AppData.BaseUrl + API_MULTI_INSERT_KJKM_ASYNC_TAG);
 
             httpClientManager.CreateHttpClientForResponse(transactionUri, HttpClientOperation.UploadValueAsync, param,
                                                       paramCollection,  null,
                                                      true);
 
-            Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_MULTI_INSERT_GLCUST_ASYNC_TAG + param);
+            Logger.WriteLog(LogLevel.DEBUG, LOG_FORMAT_TAG + LOG_MULTI_INSERT_KJKM_ASYNC_TAG + param);
         }
 
         public void Checkout(string ztZtxxId, string zt, string kjqj)
